@@ -63,7 +63,7 @@ public class AnimateWater : MonoBehaviour {
 	void Update () 
 	{
 		// The water stops scrolling while the map camera is active.
-		if(CameraSelect.m_currentCameraType == eCameraType.MapCamera)
+		if(CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart)
 			return;
 		// The first term scrolls along the sub's heading, scaled by its speed. The idle term
 		// scrolls perpendicular to the heading, so the waves drift even at zero speed.

@@ -50,7 +50,7 @@ public class CameraMove : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		m_mapCamera = CameraSelect.m_cameras[(int)eCameraType.MapCamera].GetComponent<Camera>();	
+		m_mapCamera = CameraSelect.m_cameras[(int)CameraSelect.CameraType.Chart].GetComponent<Camera>();	
 		m_swipeOffset = Vector3.zero;
 		m_swipeStartOffset = Vector3.zero;
 		
@@ -149,7 +149,7 @@ public class CameraMove : MonoBehaviour
 	
 	void SetSwipeStart(Vector3 swipeStart)		//Set origin of 2D swipe relative to 3D coordinates and detect intersection plane properly
 	{
-		if(CameraSelect.m_currentCameraType == eCameraType.MapCamera)									//If using map camera
+		if(CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart)									//If using map camera
 			CameraSelect.m_currentCamera.transform.localEulerAngles = m_fixedCameraRot;
 		m_swipeStartPos = swipeStart;																	//Set swipe start
 		m_swipeScale = Vector3.zero;																	//Set swipe scale temporarily to zero to avoid erroneous calculations

@@ -50,7 +50,7 @@ public class CameraSelect : MonoBehaviour {
 		// The scope counts as usable once the hull is within half a unit of the periscope depth
 		// target or above it.
 		bool submerged = SubMovement.Instance.positiony >=
-			SubMovement.m_depthTargets[(int)SubMovement.e_DepthSetting.Periscope]-0.5f;
+			SubMovement.m_depthTargets[1]-0.5f;
 		bool damaged = (int)SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= 2;
 		return submerged && !damaged;
 	}
@@ -58,7 +58,7 @@ public class CameraSelect : MonoBehaviour {
 	public static CameraType GetCurrentFirstPersonCameraType() {
 		// Reports periscope while still descending, so the chart toggle during a dive goes to the
 		// scope, or to the chart if the scope damage state is 2 or more.
-		if(SubMovement.Instance.m_submerged || SubMovement.m_diveState == SubMovement.e_DiveState.Descending) {
+		if(SubMovement.Instance.m_submerged || SubMovement.m_diveState == SubMovement.DiveState.diving) {
 			// submerging, scope readout available
 			if((int)SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= 2)
 				return CameraType.Chart;

@@ -443,7 +443,7 @@ public class Convoy : MonoBehaviour {
 				maxRange = 1500;
 		}
 
-		if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Expert) {
+		if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Sim) {
 			minRange = 2100;
 			maxRange = 2500;
 		}
@@ -468,7 +468,7 @@ public class Convoy : MonoBehaviour {
 			maxHeadingOffset = 90;
 		else if(GameSettings.Difficulty == GameSettings.e_Difficulty.Hard)
 			maxHeadingOffset = 120;
-		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Expert)
+		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Sim)
 			maxHeadingOffset = 180;
 
 		// Offset of 30 up to below the cap, signed randomly; on Easy the convoy passes 30-59

@@ -1252,7 +1252,7 @@ public class ConvoyDestroyer : MonoBehaviour
     {
         // Zigzag runs on every difficulty except normal. The side flips every m_zigzagTime
         // seconds, offsetting the heading by plus or minus m_zigzagAngle.
-        if (GameSettings.Difficulty!=GameSettings.e_difficulty.normal)
+        if (GameSettings.Difficulty!=GameSettings.e_Difficulty.Easy)
         {
             m_currentZigzagTime -= Time.deltaTime;
             if (m_currentZigzagTime<=0.0f)
@@ -1692,7 +1692,7 @@ public class ConvoyDestroyer : MonoBehaviour
     {
         // Debug overlay only in the overhead camera with debug display on. Rows step 12 px below
         // the ship's screen position.
-        if (CameraSelect.m_currentCameraType!=CameraSelect.e_cameraType.overhead)
+        if (CameraSelect.m_currentCameraType!=CameraSelect.CameraType.Chart)
         {
             return;
         }

@@ -422,7 +422,7 @@ public class GUI2D : MonoBehaviour
 
         // The icon shows the view a press would switch to. Sprite ids index the GUIroot
         // collection.
-        if (CameraSelect.m_currentCameraType != CameraSelect.CameraType.None)
+        if (CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart)
         {
             m_toggleViewButtonGraphic.spriteId = 18; // GUIroot spriteId for Chart icon
         }
@@ -794,14 +794,14 @@ public class GUI2D : MonoBehaviour
 
     public void SwitchTorpedoTubes(int tube)
     {
-        m_torpedoesBowObj.gameObject.SetActive(tube == (int)SubWeapons.TorpedoTube.BowTubes);
-        m_torpedoesAftObj.gameObject.SetActive(tube == (int)SubWeapons.TorpedoTube.AftTubes);
+        m_torpedoesBowObj.gameObject.SetActive(tube == 0);
+        m_torpedoesAftObj.gameObject.SetActive(tube == 1);
         
-        m_torpedoesBowLED.SetState(tube == (int)SubWeapons.TorpedoTube.BowTubes);
-        m_torpedoesAftLED.SetState(tube == (int)SubWeapons.TorpedoTube.AftTubes);
+        m_torpedoesBowLED.SetState(tube == 0);
+        m_torpedoesAftLED.SetState(tube == 1);
 
         string toggleSwitch;
-        if (tube == (int)SubWeapons.TorpedoTube.BowTubes)
+        if (tube == 0)
         {
             toggleSwitch = "ToggleSwitchUp";
         }
@@ -824,7 +824,7 @@ public class GUI2D : MonoBehaviour
             SwitchTorpedoTubes();
         }
 
-        if (m_activeTorpedoTube == (int)SubWeapons.TorpedoTube.BowTubes)
+        if (m_activeTorpedoTube == 0)
         {
             for (int i = 0; i < SubInfo.Instance.m_torpedoTubeBowCount; i++)
             {
@@ -1027,7 +1027,7 @@ public class GUI2D : MonoBehaviour
 
     public void CompassButtonPressed()
     {
-        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.None)
+        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart)
         {
             return;
         }
@@ -1106,7 +1106,7 @@ public class GUI2D : MonoBehaviour
 
     public void CenterViewButtonPressed()
     {
-        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.None)
+        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart)
         {
             GameObject mapCam = GameObject.Find("MapCamera");
             mapCam.GetComponent<CameraMove>().CenterMap();
@@ -1203,7 +1203,7 @@ public class GUI2D : MonoBehaviour
             }
         }
 
-        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.None)
+        if (CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart)
         {
             ray = CameraSelect.m_currentCamera.camera.ScreenPointToRay(Input.mousePosition);
 

@@ -32,7 +32,7 @@ public class GameInfo : MonoBehaviour {
 	{
 		// Survives scene loads; a second copy found afterwards destroys its own object so only one
 		// stays.
-		GameInfo.DontDestroyOnLoad (this);
+		DontDestroyOnLoad (this);
 	
 		GameInfo[] All = GameObject.FindObjectsOfType(typeof(GameInfo)) as GameInfo[];
 		if (All.Length > 1)

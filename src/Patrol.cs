@@ -112,7 +112,7 @@ public class Patrol : MonoBehaviour
 			m_shells = m_maxShells = 185;
 			m_decoys = m_maxDecoys = 5;
 		}
-		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Yamamoto)
+		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Sim)
 		{
 			m_name += ", March 1945";
 			m_resupplyCount = 4;

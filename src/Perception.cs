@@ -27,7 +27,7 @@ public class Perception : MonoBehaviour
 		// are we detectable?
 		SubDamage.e_DamageState topState = SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope);
 		m_submerged = (m_periscope.transform.position.y < 0.0f ||
-		((int)topState >= (int)SubDamage.e_DamageState.disabled && !SubMovement.Instance.m_surfaced));
+		((int)topState >= (int)SubDamage.e_DamageState.offline && !SubMovement.Instance.m_surfaced));
 		
 		m_visionRange = 4000; // metres
 		
@@ -45,11 +45,11 @@ public class Perception : MonoBehaviour
 				
 				if(sonarState == SubDamage.e_DamageState.damaged)
 					m_visionRange *= 0.5f;
-				else if((int)sonarState >= (int)SubDamage.e_DamageState.disabled)
+				else if((int)sonarState >= (int)SubDamage.e_DamageState.offline)
 					m_visionRange = 0.0f;
 			}
 			// on surface
-			else if(SubMovement.Instance.m_submerged || SubMovement.m_diveState == SubMovement.e_DiveState.inactive)
+			else if(SubMovement.Instance.m_submerged || SubMovement.m_diveState == SubMovement.DiveState.level)
 			{
 				m_visionRange *= 0.75f;
 				

@@ -52,7 +52,7 @@ public class PeriscopeDetection : MonoBehaviour
 		}
 		
 		// if sub is submerged to periscope depth or has not got periscope up:
-		if((int)SubMovement.Instance.transform.position.y < SubMovement.m_depthTargets[(int)SubMovement.e_DepthLevel.Periscope] ||
+		if((int)SubMovement.Instance.transform.position.y < SubMovement.m_depthTargets[1] ||
 		!SubMovement.Instance.m_scopeUp)
 		{
 			m_detectPeriscopeCurrentTime = 0.0f;
@@ -82,7 +82,7 @@ public class PeriscopeDetection : MonoBehaviour
 		{
 			Convoy.Instance.AlertEscorts(SubMovement.Instance.transform.position);
 			
-			if(GameSettings.Difficulty < GameSettings.e_Difficulty.Yamamoto)
+			if(GameSettings.Difficulty < GameSettings.e_Difficulty.Sim)
 			{
 				if(SubMovement.Instance.transform.position.y > -4.0f)
 					Notifications.WarnPlayer("Submarine seen!", "Your sub was spotted on the surface by " + m_shipInfoScript.GetDisplayName());

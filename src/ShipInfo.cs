@@ -461,7 +461,7 @@ public class ShipInfo : MonoBehaviour
 	
 	void OnGUI()
 	{
-		if(CameraSelect.m_currentCameraType != CameraSelect.Cameras.periscopeCam)
+		if(CameraSelect.m_currentCameraType != CameraSelect.CameraType.Periscope)
 			return;
 		
 		if(!GameSettings.Instance.m_displayDebug) return;

@@ -65,7 +65,7 @@ public class ShipTrack : MonoBehaviour
 		
 		bool shouldBeActive = true;
 		// Outside the periscope the track stays active even with no target.
-		if(CameraSelect.m_currentCameraType == CameraSelect.Cameras.periscopeCam)
+		if(CameraSelect.m_currentCameraType == CameraSelect.CameraType.Periscope)
 		{
 			shouldBeActive = m_targetShipInfo != null;
 			if(shouldBeActive)

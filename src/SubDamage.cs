@@ -167,7 +167,7 @@ public class SubDamage : MonoBehaviour
             this.destructible = destructibleLocation;
             this.description = theDescription;
 
-            if (GameSettings.Difficulty == GameSettings.e_Difficulty.easy)
+            if (GameSettings.Difficulty == GameSettings.e_Difficulty.Easy)
                 surfaceRepairOnly = false;
             else
                 surfaceRepairOnly = surf;

@@ -703,7 +703,7 @@ public class SubMovement : MonoBehaviour
 		
 		SubDamage.e_DamageState rudderDamage = m_subDamage.GetDamageState( SubDamage.e_Location.rudder);
 		
-		if( rudderDamage >= SubDamage.e_DamageState.jammed)
+		if( rudderDamage >= SubDamage.e_DamageState.offline)
 		{
 			m_rotationAmount = 0;
 		}
@@ -737,7 +737,7 @@ public class SubMovement : MonoBehaviour
             engineDamage = m_subDamage.GetDamageState(SubDamage.e_Location.engines);
         }
 
-		if( engineDamage >= SubDamage.e_DamageState.jammed)
+		if( engineDamage >= SubDamage.e_DamageState.offline)
 		{
 			m_maxThrottle = 0f;
 		}

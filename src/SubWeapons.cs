@@ -190,7 +190,7 @@ public class SubWeapons : MonoBehaviour
 
 	void CameraChanged( CameraSelect.CameraType newCameraType )
 	{
-		if( newCameraType == CameraSelect.CameraType.Sub && m_targetShipInfo )
+		if( newCameraType == CameraSelect.CameraType.Chart && m_targetShipInfo )
 		{
 			TargetShip( m_targetShipInfo );
 		}
@@ -225,7 +225,7 @@ public class SubWeapons : MonoBehaviour
 		// straight down the tube axis, or along the camera view in external views.
 		if( m_targetObject == null || m_targetAccuracy < 1.0f || SubMovement.Instance.m_scopeSubmerged || !m_torpedosTargeted )
 		{
-			if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Sub )
+			if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart )
 			{
 				fireDir = m_torpedoTubes[m_activeTorpedoTube].rotation;
 			}
@@ -334,7 +334,7 @@ public class SubWeapons : MonoBehaviour
 			return false;
 		}
 
-		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Sub )
+		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart )
 		{
 			return false;
 		}
@@ -424,7 +424,7 @@ public class SubWeapons : MonoBehaviour
 		// TARGETING
 		Vector3 fwd;
 		Vector3 pos;
-		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Sub )
+		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart )
 		{
 			fwd = transform.forward;
 			pos = transform.position;
@@ -440,7 +440,7 @@ public class SubWeapons : MonoBehaviour
 
 		// perform raycast for targeting enemies
 		bool hitPoint = false;
-		if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Sub )
+		if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart )
 		{
 			RaycastHit hit;
 			if( Physics.Raycast( pos, fwd, out hit, CameraSelect.m_currentCamera.camera.farClipPlane, m_enemyMask ) )
@@ -480,7 +480,7 @@ public class SubWeapons : MonoBehaviour
 				//Try to swap out our torpedo fire tubes as is sensible
 				if( m_targetObject != m_lastTargetObject )
 				{
-					if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Sub )
+					if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart )
 					{
 						// When a new target is picked while looking more than 90 degrees away from
 						// the bow, the aft tube is selected automatically.
@@ -658,7 +658,7 @@ public class SubWeapons : MonoBehaviour
 			return Mathf.Abs( m_targetSolution ) <= m_torpedoFireAngleLimit;
 		}
 
-		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Sub )
+		if( CameraSelect.m_currentCameraType == CameraSelect.CameraType.Chart )
 		{
 			return true;
 		}
@@ -695,7 +695,7 @@ public class SubWeapons : MonoBehaviour
 			}
 		}
 
-		if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Sub && GameSettings.Instance.m_computerTargeting )
+		if( CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart && GameSettings.Instance.m_computerTargeting )
 		{
 			// In external views with computer targeting, a locked target is needed before firing.
 			canFire &= m_torpedosTargeted;

@@ -374,7 +374,7 @@ public class Torpedo : MonoBehaviour
 							// Escorts get the submarine's current position, not the launch point.
 							cd.SubSighted(SubInfo.Instance.transform.position);
 							// Only show if the player is on a lower difficulty
-							if (GameSettings.Difficulty < GameSettings.e_Difficulty.Nightmare)
+							if (GameSettings.Difficulty < GameSettings.e_Difficulty.Sim)
 							{
 								Notifications.WarnPlayer("Torpedo seen!", "Your torpedo was spotted in the water by the enemy");
 							}

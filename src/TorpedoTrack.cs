@@ -69,7 +69,7 @@ public class TorpedoTrack : MonoBehaviour
 	
 	private void SlowUpdate()
 	{
-		if (CameraSelect.m_currentCameraType != CameraSelect.e_CameraType.External)
+		if (CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart)
 		{
 			return;
 		}

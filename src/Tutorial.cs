@@ -647,7 +647,7 @@ public class Tutorial : MonoBehaviour {
 
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "ZoomIn", "Combat: Deck Gun", "When your sub is surfaced, you will be standing on the bridge rather than using the periscope.\nTip: tap the Zoom in button to use your binoculars: they have a crosshair that makes it easier to line up shots.")));
 
-		while (GUI2D.Instance.m_deckGunLED.m_color != GUILED.LightColor.green) yield return 0;
+		while (GUI2D.Instance.m_deckGunLED.m_color != LEDController.LEDColor.Green) yield return 0;
 		yield return StartCoroutine(1f.WaitForSeconds());
 
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "DeckGunTimer", "Combat: Deck Gun", "Okay, you have a green light on your deck gun, so it looks like the gun crew is ready whenever you are. See if you can land a shell on one of the target ships.")));
@@ -766,7 +766,7 @@ public class Tutorial : MonoBehaviour {
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "Decoy", "Stealth: Evading sonar", "4: Decoys. Your sub carries a load of 'pillenwerfen', cannisters that emit a cloud of bubbles that confuse enemy sonar. Deploy one and make sure it's closer to the enemy than you are; they will attack the decoy instead of you.")));
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "Decoy", "Stealth: Evading sonar", "Launch a decoy now, and maneuver your sub away from it.")));
 		PointAtGUIItem(tID, "Decoy");
-		while (GUI2D.Instance.m_decoyLED.m_State == GUILED.LightState.off) yield return 0;
+		while (GUI2D.Instance.m_decoyLED.m_State == LEDController.LEDState.Off) yield return 0;
 		StopPointing(tID);
 		if (tID != m_tutorialID) yield break;
 		// Takes the first Decoy found and waits until the sub is at least 250 units from it.

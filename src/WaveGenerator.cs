@@ -174,7 +174,7 @@ public class WaveGenerator : MonoBehaviour
 			verts[index2] = sec.point - sec.leftDir * (sec.xOffset - width / 2f);
 			verts[index3] = sec.point - sec.leftDir * (sec.xOffset + width / 2f);
 
-			if (CameraSelect.m_currentCameraType != CameraSelect.CameraType.StaticOverhead)
+			if (CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart)
 			{
 				verts[index0].y = OceanSelector.GetWaterHeight(verts[index0]);
 				verts[index1].y = OceanSelector.GetWaterHeight(verts[index1]);
