@@ -1,0 +1,216 @@
+// The start: builds the named level (as Unity's scenes did), runs frames of 1/30 s and obeys commands typed one a line.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+public static class Program
+{
+    public const float FrameTime = 1f / 30f;
+
+    static int Main(string[] args)
+    {
+        Start(args.Length > 0 ? args[0] : "Wrapper");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (!Execute(line)) break;
+        }
+        return 0;
+    }
+
+    // Registers the level builder and the save folder, loads the first level and runs its first frame.
+    public static void Start(string level)
+    {
+        EngineHost.LevelBuilder = BuildLevel;
+        EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
+            ?? System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
+        Directory.CreateDirectory(EngineHost.PersistentDataPath);
+        Application.LoadLevel(level);
+        Frame();
+    }
+
+    public static bool BuildLevel(string level)
+    {
+        if (level == "Wrapper" || level == "Patrol") return MenuLevels.Build(level);
+        return CombatLevels.Build(level);
+    }
+
+    // One frame; an exception that gets out of the game's code is printed and the run goes on.
+    public static void Frame()
+    {
+        try
+        {
+            EngineHost.Frame(FrameTime);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("EXCEPTION: " + e);
+        }
+    }
+
+    public static void Frames(float seconds)
+    {
+        int n = Mathf.RoundToInt(seconds * 30f);
+        for (int i = 0; i < n; i++) Frame();
+    }
+
+    // Runs one command line; false on quit.
+    public static bool Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return true;
+        Console.WriteLine("> " + line);
+        int space = line.IndexOf(' ');
+        string cmd = space < 0 ? line : line.Substring(0, space);
+        string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+        string[] args = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            switch (cmd)
+            {
+                case "wait": Frames(Float(args[0])); break;
+                case "click": Click(arg, 0f); break;
+                case "hold":
+                    int cut = arg.LastIndexOf(' ');
+                    Click(arg.Substring(0, cut).Trim(), Float(arg.Substring(cut + 1)));
+                    break;
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+                    Input.PressKey(key);
+                    Frame();
+                    Input.ReleaseKey(key);
+                    Frame();
+                    break;
+                case "tap": Tap(new Vector3(Float(args[0]), Float(args[1]), 0f)); break;
+                case "load":
+                    Application.LoadLevel(arg);
+                    Frame();
+                    break;
+                case "show": Show(); break;
+                case "quit": return false;
+                default: Console.WriteLine("unknown command: " + cmd); break;
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("EXCEPTION: " + e);
+        }
+        return true;
+    }
+
+    static float Float(string s)
+    {
+        return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    // A button by object name, by the caption under it, or a GUI.Button caption; held for `seconds` when above 0.
+    static void Click(string name, float seconds)
+    {
+        tk2dUIItem item = FindButton(name);
+        if (item != null)
+        {
+            item.SimulateDown();
+            Frame();
+            if (seconds > 0f) Frames(seconds);
+            item.SimulateUpClick();
+            Frame();
+            return;
+        }
+        if (GUI.Shown.Contains(name))
+        {
+            GUI.Click(name);
+            Frame();
+            return;
+        }
+        Console.WriteLine("no such button: " + name);
+    }
+
+    // The last created of the live buttons that match (the topmost dialog comes last).
+    static tk2dUIItem FindButton(string name)
+    {
+        tk2dUIItem found = null;
+        foreach (tk2dUIItem item in Live<tk2dUIItem>())
+        {
+            if (item.gameObject.name == name) found = item;
+        }
+        if (found != null) return found;
+        foreach (tk2dTextMesh text in Live<tk2dTextMesh>())
+        {
+            if (Plain(text.text).Trim() != name) continue;
+            for (Transform t = text.transform; t != null; t = t.parent)
+            {
+                tk2dUIItem item = t.GetComponent<tk2dUIItem>();
+                if (item != null && item.enabled)
+                {
+                    found = item;
+                    break;
+                }
+            }
+        }
+        return found;
+    }
+
+    static IEnumerable<T> Live<T>() where T : Component
+    {
+        foreach (T c in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+        {
+            if (c != null && c.gameObject.activeInHierarchy) yield return c;
+        }
+    }
+
+    static void Tap(Vector3 position)
+    {
+        bool touch = !GameSettings.MouseUI;
+        Input.SetMouse(position, 0, true);
+        if (touch) Input.SetTouches(new[] { new Touch { position = position, phase = TouchPhase.Began } });
+        Frame();
+        Input.SetMouse(position, 0, false);
+        if (touch) Input.SetTouches(new[] { new Touch { position = position, phase = TouchPhase.Ended } });
+        Frame();
+        if (touch) Input.SetTouches(new Touch[0]);
+    }
+
+    // Visible texts: each active text mesh by object path, then the last OnGUI pass.
+    static void Show()
+    {
+        List<string> lines = new List<string>();
+        foreach (tk2dTextMesh text in Live<tk2dTextMesh>())
+        {
+            string s = Plain(text.text);
+            if (string.IsNullOrEmpty(s.Trim()) || Clipped(text.transform)) continue;
+            lines.Add(ObjectPath(text.transform) + ": " + s.Replace("\n", " | "));
+        }
+        // By path; texts at the same path stay in creation order (menu entries).
+        foreach (string s in lines.OrderBy(l => l.Substring(0, l.IndexOf(": ")), StringComparer.Ordinal)) Console.WriteLine(s);
+        foreach (string s in GUI.Shown) Console.WriteLine("GUI: " + s.Replace("\n", " | "));
+    }
+
+    // Rows of a scrollable list outside its window (VisibleLength below the list's top, moved by scrolling) are not drawn.
+    const float VisibleLength = 500f;
+    static bool Clipped(Transform t)
+    {
+        for (Transform p = t.parent; p != null; p = p.parent)
+        {
+            tk2dUIScrollableArea area = p.GetComponent<tk2dUIScrollableArea>();
+            if (area == null) continue;
+            float scrolled = area.Value * Mathf.Max(0f, area.ContentLength - VisibleLength);
+            float below = area.transform.position.y - t.position.y - scrolled;
+            return below < -1f || below > VisibleLength;
+        }
+        return false;
+    }
+
+    static string ObjectPath(Transform t)
+    {
+        return t.parent == null ? t.name : ObjectPath(t.parent) + "/" + t.name;
+    }
+
+    // Text without tk2d colour codes (^cRGBA).
+    static string Plain(string s)
+    {
+        return s == null ? "" : Regex.Replace(s, @"\^c[0-9A-Fa-f]{4}", "");
+    }
+}

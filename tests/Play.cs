@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Drives the game as a player does: the start's level builder and typed commands; returns what was printed.
+public static class Play
+{
+    public static string Run(string level, params string[] commands)
+    {
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+            if (level != null) Program.Start(level);
+            foreach (string command in commands) Program.Execute(command);
+        }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
+    // A fresh engine and an empty save folder.
+    public static void Reset()
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+    }
+
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+}
