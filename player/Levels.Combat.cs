@@ -11,19 +11,26 @@ public static class CombatLevels
 
     public static bool Build(string level)
     {
-        if (level == "RandomMission")
+        if (level == "RandomMission" || level == "Challenge01" || level == "Challenge02" || level == "Challenge03")
         {
             Battle();
-            // Started on its own (no patrol yet, as when a scene is played from the editor): stand in for the patrol
-            // map's encounter, which starts a patrol and rolls the convoy before it loads this level (GUIPatrol.cs:553,607).
-            if (GameObject.Find("Patrol") == null && GameSettings.PatrolMode())
+            // Played on its own (as a scene from the editor), the level gets what the menus set before loading it.
+            if (level == "RandomMission" && GameSettings.PatrolMode() && Patrol.Instance.m_subDestroyedLocations == null)
             {
+                // the patrol map's encounter: a new patrol and a rolled convoy (GUIPatrol.cs:553,607)
                 Patrol.Instance.Init();
                 Patrol.m_convoyShipCounts = Convoy.GetShipCounts();
             }
+            else if (level != "RandomMission" && !GameSettings.ChallengeMode())
+            {
+                // the challenge menu's launch (ChallengeMenu.cs:113-117), with the sub's default stocks
+                Challenge challenge = Go("Challenge", null, typeof(Challenge)).GetComponent<Challenge>();
+                challenge.index = level[level.Length - 1] - '0';
+                challenge.name = level;
+                challenge.timeOfDay = Lighting.e_TimeOfDay.Daytime;
+                GameSettings.SetChallenge(challenge);
+            }
         }
-        else if (level == "Challenge01" || level == "Challenge02" || level == "Challenge03")
-            Battle();
         else if (level == "Tutorial")
             Training(Battle());
         else
@@ -45,14 +52,14 @@ public static class CombatLevels
         if (GameObject.Find("GameStats") == null) Go("GameStats", null, typeof(GameStats));
         Go("PoolMgr", null, typeof(PoolMgr));
         Set(Go("FXManager", null, typeof(FXManager)).GetComponent<FXManager>(), "m_effects", Effects());
-        Set(Go("ShipDatabase", null, typeof(ShipDatabase)).GetComponent<ShipDatabase>(), "ShipPrefabs", Ships(shell));
+        ShipDatabase(shell);
         Go("Startup", null, typeof(Convoy));
 
         GameObject sub = Sub(shell);
-        Cameras(sub);
+        Cameras();
         Ocean();
 
-        GameObject hud = Hud(gui, sub); Go("ZZDebug", null, typeof(ZZDebug));
+        GameObject hud = Hud(gui);
         EngineHost.Register("ImplosionEffect", ImplosionPrefab());
         EngineHost.Register("GUIDamageMap", DamageMapPrefab());
         return hud;
@@ -64,7 +71,7 @@ public static class CombatLevels
             typeof(SubDamage), typeof(SubMovement), typeof(SubWeapons), typeof(DeckGunFire), typeof(SubCollision), typeof(Perception));
         Rigidbody body = sub.GetComponent<Rigidbody>();
         body.useGravity = false;
-        body.mass = 1f;
+        body.mass = 10f;
         body.angularDrag = 2f;
         CapsuleCollider hull = sub.GetComponent<CapsuleCollider>();
         hull.radius = 4f;
@@ -129,7 +136,7 @@ public static class CombatLevels
     }
 
     // "MapCamera" rig (CameraMove) with the chart camera "Main Camera" looking down; CameraSelect finds the four.
-    static void Cameras(GameObject sub)
+    static void Cameras()
     {
         GameObject rig = Go("MapCamera", null, typeof(CameraMove));
         rig.transform.position = new Vector3(0, 1000, 0);
@@ -157,21 +164,27 @@ public static class CombatLevels
 
     // ---- ships: a transport for each level the convoy can roll, armed merchants and escorts ----
 
+    // The ship types (the patrol map counts ships by this list too).
+    public static void ShipDatabase(GameObject shell)
+    {
+        Set(Go("ShipDatabase", null, typeof(ShipDatabase)).GetComponent<ShipDatabase>(), "ShipPrefabs", Ships(shell));
+    }
+
     static GameObject[] Ships(GameObject shell)
     {
         GameSettings.e_Difficulty easy = GameSettings.e_Difficulty.Easy;
-        GameObject cargo = Ship("Cargo Ship", ShipInfo.RoleType.Transport, 0, 120, 5f, 400f, easy,
+        GameObject cargo = Ship("Cargo Ship", ShipInfo.RoleType.Transport, 0, 120, 5f, 200f, easy,
             new[] { "SS Anna", "SS Brenda", "SS Clyde", "SS Dover", "SS Elmira", "SS Falkirk" });
-        GameObject armed = Ship("Armed Merchant", ShipInfo.RoleType.Transport, 0, 130, 5f, 450f, GameSettings.e_Difficulty.Medium,
+        GameObject armed = Ship("Armed Merchant", ShipInfo.RoleType.Transport, 0, 130, 5f, 300f, GameSettings.e_Difficulty.Medium,
             new[] { "SS Gorse", "SS Harwich", "SS Ilford" });
         ConvoyArmedShip gunner = armed.AddComponent<ConvoyArmedShip>();
         gunner.m_attackDistance = 1500f;
         gunner.m_homeInShells = 3;
         gunner.m_homeInError = 60f;
         Gun(armed, shell, new Vector3(0, 8, 25));
-        GameObject tanker = Ship("Tanker", ShipInfo.RoleType.Transport, 1, 150, 4.5f, 600f, easy,
+        GameObject tanker = Ship("Tanker", ShipInfo.RoleType.Transport, 1, 150, 4.5f, 400f, easy,
             new[] { "MV Jura", "MV Kelso", "MV Larne" });
-        GameObject liner = Ship("Troop Liner", ShipInfo.RoleType.Transport, 2, 220, 6f, 1000f, easy,
+        GameObject liner = Ship("Troop Liner", ShipInfo.RoleType.Transport, 2, 220, 6f, 700f, easy,
             new[] { "RMS Montrose", "RMS Nairn" });
         GameObject corvette = Escort(Ship("Corvette", ShipInfo.RoleType.Escort, 0, 62, 8f, 300f, easy,
             new[] { "HMS Oxlip", "HMS Primrose", "HMS Quince", "HMS Rose" }), shell);
@@ -292,7 +305,7 @@ public static class CombatLevels
 
     // ---- weapons ----
 
-    static GameObject ShellPrefab()
+    public static GameObject ShellPrefab()
     {
         GameObject shell = Prefab("DeckGunShell", typeof(MeshRenderer), typeof(SphereCollider), typeof(Rigidbody), typeof(DeckGunShell));
         Trigger(shell, 1f);
@@ -398,7 +411,7 @@ public static class CombatLevels
 
     // ---- the HUD under the GUI camera ----
 
-    static GameObject Hud(GameObject gui, GameObject sub)
+    static GameObject Hud(GameObject gui)
     {
         GameObject g = Go("GUI2D", null, typeof(GUI2D), typeof(GUIMenu), typeof(GUIShipInfo), typeof(GUIDebug));
         MenuOn(g.GetComponent<GUIMenu>());
@@ -620,18 +633,5 @@ public static class CombatLevels
         Set(menu, "m_menuOffset", Vector2.zero);
         Set(menu, "m_buttonWidth", 600);
         Set(menu, "m_buttonHeight", 100);
-    }
-}
-public class ZZDebug : MonoBehaviour
-{
-    float t;
-    void Update()
-    {
-        t += Time.deltaTime;
-        if (t < 0.5f) return;
-        t = 0;
-        GameObject sub = GameObject.Find("Sub");
-        Rigidbody b = sub.GetComponent<Rigidbody>();
-        Debug.Log("DBG pos=" + sub.transform.position + " rot=" + sub.transform.eulerAngles + " vel=" + b.velocity + " av=" + b.angularVelocity + " thr=" + SubMovement.Instance.m_throttle + " spd=" + SubMovement.Instance.m_speed + " maxsp=" + SubMovement.m_currentMaxSpeed + " rotAmt=" + SubMovement.m_rotationAmount);
     }
 }

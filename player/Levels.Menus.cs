@@ -325,6 +325,8 @@ public static class MenuLevels
         Set(patrol.GetComponent<GUIPatrol>(), "m_resupplyMarker", resupply);
         Set(patrol.GetComponent<GUIPatrol>(), "m_ConvoySpotMarker", spot);
 
+        // The map counts and scores ships by the battles' ship list, so it has the same "ShipDatabase".
+        CombatLevels.ShipDatabase(CombatLevels.ShellPrefab());
         MenuPatrol menu = Go("MenuPatrol", null, typeof(MenuPatrol)).GetComponent<MenuPatrol>();
         MenuOn(menu);
         menu.m_reactivateObjects = new List<GameObject>();   // a serialized list is never null

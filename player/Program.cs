@@ -198,7 +198,7 @@ public static class Program
             if (area == null) continue;
             float scrolled = area.Value * Mathf.Max(0f, area.ContentLength - VisibleLength);
             float below = area.transform.position.y - t.position.y - scrolled;
-            return below < -1f || below > VisibleLength;
+            return below < -1f || below >= VisibleLength - 1f;
         }
         return false;
     }
