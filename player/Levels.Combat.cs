@@ -59,6 +59,7 @@ public static class CombatLevels
         Cameras();
         Ocean();
 
+        Tracks(sub);
         GameObject hud = Hud(gui);
         EngineHost.Register("ImplosionEffect", ImplosionPrefab());
         EngineHost.Register("GUIDamageMap", DamageMapPrefab());
@@ -68,7 +69,9 @@ public static class CombatLevels
     static GameObject Sub(GameObject shell)
     {
         GameObject sub = Go("Sub", null, typeof(Rigidbody), typeof(CapsuleCollider), typeof(AudioSource), typeof(SubInfo),
-            typeof(SubDamage), typeof(SubMovement), typeof(SubWeapons), typeof(DeckGunFire), typeof(SubCollision), typeof(Perception));
+            typeof(SubDamage), typeof(SubMovement), typeof(SubWeapons), typeof(DeckGunFire), typeof(SubCollision), typeof(Perception),
+            typeof(ShipCollision));
+        sub.GetComponent<ShipCollision>().m_shells = true;
         Rigidbody body = sub.GetComponent<Rigidbody>();
         body.useGravity = false;
         body.mass = 10f;
@@ -133,6 +136,39 @@ public static class CombatLevels
 
         Gun(sub, shell, new Vector3(0, 3, 10));
         return sub;
+    }
+
+    // The chart's overlays: the torpedo track from the active tube (markers named by distance, under the sub), the
+    // touch turn indicator around the sub, and the target's track (a line and a time marker per 5..60 s step).
+    static void Tracks(GameObject sub)
+    {
+        GameObject torpedoTrack = Child(sub, "TorpedoTrack", Vector3.zero, typeof(TorpedoTrack));
+        TorpedoTrack track = torpedoTrack.GetComponent<TorpedoTrack>();
+        track.m_submergedLineColor = Color.green;
+        track.m_surfacedLineColor = Color.yellow;
+        track.m_deepLineColor = Color.blue;
+        Child(torpedoTrack, "LineSubmerged", Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer), typeof(LineGenerator))
+            .GetComponent<Renderer>().material = Mat(Color.green);
+        Child(torpedoTrack, "LineSurfaced", Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer), typeof(LineGenerator))
+            .GetComponent<Renderer>().material = Mat(Color.yellow);
+        GameObject torpedoMarkers = Child(torpedoTrack, "TimeMarkers", new Vector3(0, 4, 0));
+        for (int d = 500; d <= 3000; d += 500)
+            Text(Part(torpedoMarkers, d.ToString(), new Vector3(0, 0, d)), "Time", "", Vector3.zero);
+
+        DiscGenerator turn = Child(sub, "TurnIndicator", Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer), typeof(DiscGenerator),
+            typeof(TurnIndicator)).GetComponent<DiscGenerator>();
+        turn.m_innerRadius = 40f;
+        turn.m_outerRadius = 50f;
+
+        GameObject shipTrack = Go("ShipTrack", null, typeof(ShipTrack));
+        GameObject segments = Child(shipTrack, "LineSegments", Vector3.zero);
+        GameObject shipMarkers = Child(shipTrack, "TimeMarkers", Vector3.zero);
+        for (int i = 0; i < 9; i++)
+        {
+            Child(segments, "Segment" + i, Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer), typeof(LineGenerator))
+                .GetComponent<Renderer>().material = Mat(Color.red);
+            Text(Part(shipMarkers, "Marker" + i, Vector3.zero), "Time", "", Vector3.zero);
+        }
     }
 
     // "MapCamera" rig (CameraMove) with the chart camera "Main Camera" looking down; CameraSelect finds the four.

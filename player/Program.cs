@@ -157,7 +157,8 @@ public static class Program
     {
         foreach (T c in UnityEngine.Object.FindObjectsOfType(typeof(T)))
         {
-            if (c != null && c.gameObject.activeInHierarchy) yield return c;
+            // A closed panel (GUIItem at scale 0) is neither drawn nor hit.
+            if (c != null && c.gameObject.activeInHierarchy && c.transform.lossyScale.x != 0f) yield return c;
         }
     }
 

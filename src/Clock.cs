@@ -26,9 +26,8 @@ public class Clock : MonoBehaviour {
 			return;
 		m_lastClockUpdate = m_clockUpdateInterval;
 		
-		Vector3 vTime = secondsToTimeSegments(time);
-		// This rounded value is not used afterwards; the display uses vTime.
 		time = Mathf.RoundToInt(time);
+		Vector3 vTime = secondsToTimeSegments(time);
 		
 		Vector3 angles = new Vector3(0, 180, 0);
 		// 6 degrees per unit maps 60 seconds or 60 minutes to a full turn.

@@ -52,8 +52,10 @@ public class ConvoySpotMarker : MonoBehaviour {
 		Destroy(gameObject);
 		int idx = -1;
 		int.TryParse(gameObject.name, out idx);
-		if (idx >= 0) {
-			Patrol.Instance.m_convoyReports.Remove(idx);
+		int at = Patrol.Instance.m_convoyReports.IndexOf(idx);
+		if (at >= 0) {
+			Patrol.Instance.m_convoyReports.RemoveAt(at);
+			Patrol.Instance.m_convoyReportTimes.RemoveAt(at);
 		}
 	}
 

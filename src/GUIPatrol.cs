@@ -214,6 +214,7 @@ public class GUIPatrol : MonoBehaviour {
       
     if (Patrol.Instance.m_convoyReports.Count >= Instance.m_resupplyPointParent.childCount - 1) {
       Patrol.Instance.m_convoyReports.Clear();
+      Patrol.Instance.m_convoyReportTimes.Clear();
     }
     
     if (Patrol.Instance.m_resupplyPoints.Count >= Instance.m_resupplyPointParent.childCount - 1) {

@@ -37,6 +37,8 @@ public class GameInfo : MonoBehaviour {
 		GameInfo[] All = GameObject.FindObjectsOfType(typeof(GameInfo)) as GameInfo[];
 		if (All.Length > 1)
 			Destroy(this.gameObject);
+		else
+			SetLastVersionRun();
 	}
 
 	public static void SetLastVersionRun()

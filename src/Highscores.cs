@@ -513,7 +513,7 @@ public class Highscores : MonoBehaviour
 		
 		for(int i = 0; i < list.Count; i++)
 		{
-			if(i > instance.m_maxHighScores)
+			if(i >= instance.m_maxHighScores)
 				break;
 			scoreBank.Add(list[i].score);
 			dateBank.Add(list[i].date.ToBinary());

@@ -238,12 +238,13 @@ public class Patrol : MonoBehaviour
 		if(!ES2.Exists("patrolSave"))
 			return false;
 		
-		Instance.Init();
 		using(ES2Reader reader = ES2Reader.Create("patrolSave", GameSettings.Instance.m_ES2Settings))
 		{
 			int patrolVersion = reader.Read<int>();
-			Instance.m_name = reader.Read<string>();
+			string name = reader.Read<string>();
 			GameSettings.Difficulty = (GameSettings.e_Difficulty)reader.Read<int>();
+			Instance.Init();
+			Instance.m_name = name;
 			GameSettings.Instance.m_gameType = GameSettings.e_GameType.Patrol;
 			Instance.m_startTime = reader.Read<string>();
 			Instance.m_progress = reader.Read<float>();

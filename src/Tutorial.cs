@@ -22,7 +22,7 @@ public class Tutorial : MonoBehaviour {
 		/// </summary>
 		public DemoItem(int tID, string Name, Func<bool> Condition, string Topic, string Text) { Initialize(false, tID, Name, Condition, Topic, Text); }
 		public DemoItem(int tID, string Name, string Topic, string Text) { Initialize(false, tID, Name, null, Topic, Text); }
-		public DemoItem(bool Pause, int tID, string Name, string Topic, string Text) { Initialize(false, tID, Name, null, Topic, Text); }
+		public DemoItem(bool Pause, int tID, string Name, string Topic, string Text) { Initialize(Pause, tID, Name, null, Topic, Text); }
 		/// <summary>
 		/// When no condition is given, one is built and Initialize runs again with it. An empty
 		/// name gives a condition that is always false, so only OK ends the step. Any other name
@@ -40,7 +40,7 @@ public class Tutorial : MonoBehaviour {
 				// records. A name like "DamageIndicator: motors" has to match character for
 				// character.
 				if (Name != string.Empty) Condition = () => GUI2D.Instance.m_lastButtonTouched == Name;
-				Initialize(false, tID, Name, Condition, Topic, Text);
+				Initialize(Pause, tID, Name, Condition, Topic, Text);
 			}
 			condition = Condition;
 		}
@@ -343,7 +343,7 @@ public class Tutorial : MonoBehaviour {
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, string.Empty, "Navigation: Looking around", "This is your periscope view. pan left and right by touching the middle of the screen and dragging left or right.")));
 
 		yield return StartCoroutine(1f.WaitForSeconds());
-		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "TurnLeft", "Navigation: Turning", "To actually turn your boat, hold down the left or right arrow button.\nYour view will remain pointed at the same angle while your sub rotates.")));
+		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "RudderLeft", "Navigation: Turning", "To actually turn your boat, hold down the left or right arrow button.\nYour view will remain pointed at the same angle while your sub rotates.")));
 
 		yield return StartCoroutine(1f.WaitForSeconds());
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "Compass", "Navigation: Compass", "in this view, the compass shows what direction your sub is pointed relative to where you're looking.\n The green pie-slice is your view, with the sub symbol rotated under it.")));
@@ -766,7 +766,7 @@ public class Tutorial : MonoBehaviour {
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "Decoy", "Stealth: Evading sonar", "4: Decoys. Your sub carries a load of 'pillenwerfen', cannisters that emit a cloud of bubbles that confuse enemy sonar. Deploy one and make sure it's closer to the enemy than you are; they will attack the decoy instead of you.")));
 		yield return StartCoroutine(DemoGUIItem(new DemoItem(tID, "Decoy", "Stealth: Evading sonar", "Launch a decoy now, and maneuver your sub away from it.")));
 		PointAtGUIItem(tID, "Decoy");
-		while (GUI2D.Instance.m_decoyLED.m_State == LEDController.LEDState.Off) yield return 0;
+		while (FindObjectsOfType(typeof(Decoy)).Length == 0) yield return 0;
 		StopPointing(tID);
 		if (tID != m_tutorialID) yield break;
 		// Takes the first Decoy found and waits until the sub is at least 250 units from it.

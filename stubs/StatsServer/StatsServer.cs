@@ -5,8 +5,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -18,7 +20,8 @@ public class StatsServer
 
     public class Score { public string name, deviceId; public int gameId, score; public float time; }
 
-    readonly HttpListener listener = new HttpListener();
+    // A plain TCP listener: the game's requests keep their own Host header (stats.example ...), which HttpListener rejects.
+    readonly TcpListener listener;
     readonly string secret;
     int lastGameId;
     public readonly Dictionary<int, NameValueCollection> Games = new Dictionary<int, NameValueCollection>();
@@ -28,8 +31,11 @@ public class StatsServer
     public StatsServer(int port, string secret)
     {
         this.secret = secret;
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener = new TcpListener(IPAddress.Loopback, port);
     }
+
+    // The port it listens on (a free one when constructed with 0).
+    public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
     public static void Main(string[] args)
     {
@@ -44,24 +50,33 @@ public class StatsServer
     {
         listener.Start();
         new Thread(() => {
-            while (listener.IsListening) {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                string reply;
-                int status = 200;
-                try { reply = Answer(context.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(context.Request.Url.Query)); }
-                catch (Exception e) { status = 400; reply = e.Message; }
-                Console.WriteLine(status + " " + context.Request.Url.PathAndQuery + " -> " + reply);
-                byte[] body = Encoding.UTF8.GetBytes(reply);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/plain; charset=utf-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+            while (true) {
+                TcpClient client;
+                try { client = listener.AcceptTcpClient(); } catch (Exception) { return; }
+                using (client)
+                using (NetworkStream stream = client.GetStream()) {
+                    StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                    string[] request = (reader.ReadLine() ?? "").Split(' ');
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }   // headers
+                    string reply;
+                    int status = 200;
+                    try {
+                        Uri url = new Uri("http://127.0.0.1" + request[1]);
+                        reply = Answer(url.AbsolutePath, HttpUtility.ParseQueryString(url.Query));
+                    }
+                    catch (Exception e) { status = 400; reply = e.Message; }
+                    Console.WriteLine(status + " " + (request.Length > 1 ? request[1] : "") + " -> " + reply);
+                    byte[] body = Encoding.UTF8.GetBytes(reply);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + (status == 200 ? " OK" : " Bad Request") +
+                        "\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(body, 0, body.Length);
+                }
             }
         }) { IsBackground = true }.Start();
     }
 
-    public void Stop() { listener.Close(); }
+    public void Stop() { listener.Stop(); }
 
     // One request: its path and query; returns the reply's text, throws on a bad request.
     public string Answer(string path, NameValueCollection q)

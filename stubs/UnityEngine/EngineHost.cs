@@ -75,6 +75,8 @@ namespace UnityEngine
             s_inFrame = true;
             try
             {
+                // What the start did between frames (a click) Unity does inside the frame before: its Destroy()s are done by now.
+                RunDestroys();
                 Time.Advance(dt);
                 RunStarts();
 
@@ -535,8 +537,23 @@ namespace UnityEngine
                 else if (c.m_lastStepFrame == frame || !c.Ready) continue;
                 c.m_lastStepFrame = frame;
                 c.Step();
+                ResumeWaiters(c, frame);
             }
             s_coroutines.RemoveAll(c => c.m_done);
+        }
+
+        // As in Unity, a routine that waits on a finished coroutine (yield return StartCoroutine) goes on in the same frame.
+        static void ResumeWaiters(Coroutine done, int frame)
+        {
+            if (!done.m_done) return;
+            foreach (Coroutine w in s_coroutines.ToArray())
+            {
+                if (w.m_done || w.m_wait != Coroutine.Wait.Coroutine || w.m_waitFor != done) continue;
+                if (w.m_owner.m_destroyed || !w.m_owner.m_gameObject.activeInHierarchy) continue;
+                w.m_lastStepFrame = frame;
+                w.Step();
+                ResumeWaiters(w, frame);
+            }
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, string methodName, IEnumerator routine)

@@ -20,6 +20,7 @@ namespace UnityEngine
         string m_error;
         byte[] m_bytes = new byte[0];
         HttpWebRequest m_request;
+        Thread m_thread;
 
         public WWW(string url)
         {
@@ -53,9 +54,9 @@ namespace UnityEngine
                 Finish(e.Message);
                 return;
             }
-            Thread thread = new Thread(Fetch);
-            thread.IsBackground = true;
-            thread.Start();
+            m_thread = new Thread(Fetch);
+            m_thread.IsBackground = true;
+            m_thread.Start();
         }
 
         public string url
@@ -63,9 +64,15 @@ namespace UnityEngine
             get { return m_url; }
         }
 
+        // The first look waits for the reply (game time does not follow the wall clock, so a run repeats).
         public bool isDone
         {
-            get { return m_isDone; }
+            get
+            {
+                if (!m_isDone && m_thread != null)
+                    m_thread.Join();
+                return m_isDone;
+            }
         }
 
         public float progress

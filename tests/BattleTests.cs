@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The battle level (RandomMission) played through the start's commands, and the rules it rests on.
+public class BattleTests : IDisposable
+{
+    public BattleTests() { Play.Reset(); UnityEngine.Random.seed = 0; }
+    public void Dispose() { EngineHost.Reset(); }
+
+    static int Vertices(string path)
+    {
+        return GameObject.Find(path).GetComponent<MeshFilter>().mesh.vertices.Length;
+    }
+
+    [Fact]
+    public void FiringSpreadsSinksTheConvoyAndEndsTheMission()
+    {
+        string output = Play.Run("RandomMission");
+        int sunk = 0;
+        for (int i = 0; i < 12 && !output.Contains("Mission over"); i++)
+        {
+            output += Play.Run(null, "hold Fire 1", "wait 30", "show");
+            if (!output.Contains("Mission over")) sunk = ScoreCard.Instance.m_shipsSunk.Count;
+        }
+
+        Assert.Contains("CargoShip(Clone) says: I'm Sinking!", output);
+        Assert.True(output.Contains("Mission over: ConvoyDestroyed"), output);
+        Assert.Equal(2, sunk);
+        Assert.DoesNotContain("EXCEPTION", output);
+        Assert.DoesNotContain("ERROR", output);
+    }
+
+    // The chart overlays build their meshes: the torpedo track, the target's track, the touch turn indicator and
+    // the periscope timer (issue 6).
+    [Fact]
+    public void ChartOverlaysAndTimersBuildMeshes()
+    {
+        string output = Play.Run("RandomMission", "wait 3");
+        for (int i = 0; i < 3 && CameraSelect.m_currentCameraType != CameraSelect.CameraType.Chart; i++)
+            output += Play.Run(null, "click View");
+        output += Play.Run(null, "tap 800 300", "click Scope", "wait 0.5", "show");
+
+        Assert.True(Vertices("Sub/TorpedoTrack/LineSurfaced") > 0);
+        Assert.True(Vertices("ShipTrack/LineSegments/Segment8") > 0);
+        Assert.True(Vertices("Sub/TurnIndicator") > 0);
+        // the scope starts up: the button lowers it and the down timer runs
+        Assert.True(Vertices("GUICamera/HUD/Scope/PeriscopeDownTimer/Disc") > 0);
+        Assert.Contains("Sub/TorpedoTrack/TimeMarkers/1000/Time: 00:00:49", output);
+    }
+
+    // A shell that reaches the sub damages it (the hull's ShipCollision takes shells) and warns the player.
+    [Fact]
+    public void ShellHitDamagesTheSub()
+    {
+        Play.Run("RandomMission", "wait 8");
+        int before = GameStats.currentConvoy.enemyShellsHit;
+        GameObject shell = CombatLevels.ShellPrefab();
+        UnityEngine.Object.Instantiate(shell, SubMovement.Instance.transform.position, Quaternion.identity);
+        string output = Play.Run(null, "wait 0.1", "show");
+
+        Assert.Equal(before + 1, GameStats.currentConvoy.enemyShellsHit);
+        Assert.Contains("Shell hit! you were damaged by incoming artillery", output);
+    }
+
+    // The clock rounds the encounter time before splitting it: a minute shows as 00:01:00, never 00:00:60.
+    [Fact]
+    public void ClockShowsWholeMinutes()
+    {
+        string output = Play.Run("RandomMission", "wait 60", "show");
+
+        Assert.Contains("GUICamera/HUD/Clock/Time: 00:01:00", output);
+        Assert.DoesNotContain(":60", output);
+    }
+
+    // Crash dives past the safe depth implode the sub; after the player reads the box the mission ends as Sunk.
+    [Fact]
+    public void BelowCrushDepthTheSubImplodes()
+    {
+        string output = Play.Run("RandomMission", "click Full");
+        for (int i = 0; i < 12; i++) output += Play.Run(null, "hold Dive 1");
+        output += Play.Run(null, "wait 90", "click OK", "wait 1");
+
+        Assert.Contains("Implosion! You're dead!", output);
+        Assert.Contains("Mission over: Sunk", output);
+    }
+
+    // The pause menu: options toggle their captions, the score card opens and closes, disengage asks and ends.
+    [Fact]
+    public void PauseMenuOptionsScoreCardAndDisengage()
+    {
+        string output = Play.Run("RandomMission", "wait 1", "click Menu", "click Options", "click Set Pan: Invert",
+            "click Turn Buttons: Instant", "show");
+        Assert.Contains("Set Pan: Normal", output);
+        Assert.Contains("Turn Buttons: Toggle", output);
+        Assert.True(GameSettings.Instance.m_paused);
+
+        output = Play.Run(null, "click Back", "click Score Card", "show", "click Close", "wait 1", "click Disengage", "wait 1", "show",
+            "click Yes", "wait 1");
+        Assert.Contains("ScoreCard/ScoreSheet/TopBar/Title: Score Card", output);
+        Assert.True(output.Contains("Disengage from this convoy"), output);
+        Assert.Contains("Mission over: Disengaged", output);
+    }
+}
