@@ -84,6 +84,7 @@ public static class Program
                     Input.ReleaseKey(key);
                     Frame();
                     break;
+                case "type": Type(arg); break;
                 case "tap": Tap(new Vector3(Float(args[0]), Float(args[1]), 0f)); break;
                 case "load":
                     Application.LoadLevel(arg);
@@ -112,11 +113,21 @@ public static class Program
         tk2dUIItem item = FindButton(name);
         if (item != null)
         {
+            // The finger is on the screen at the button's place too, where the game's own hit tests look.
+            Camera camera = item.GetComponentInParent<Camera>();
+            Vector3 at = camera != null ? camera.WorldToScreenPoint(item.transform.position) : Input.mousePosition;
+            Touch(at, TouchPhase.Began);
             item.SimulateDown();
             Frame();
-            if (seconds > 0f) Frames(seconds);
+            if (seconds > 0f)
+            {
+                Touch(at, TouchPhase.Stationary);
+                Frames(seconds);
+            }
+            Touch(at, TouchPhase.Ended);
             item.SimulateUpClick();
             Frame();
+            Touch(at, TouchPhase.Canceled);
             return;
         }
         if (GUI.Shown.Contains(name))
@@ -162,16 +173,29 @@ public static class Program
         }
     }
 
+    // Text typed into the newest text entry on screen.
+    static void Type(string text)
+    {
+        tk2dUITextInput input = Live<tk2dUITextInput>().LastOrDefault();
+        if (input == null) Console.WriteLine("no text entry");
+        else input.Text = text;
+    }
+
     static void Tap(Vector3 position)
     {
-        bool touch = !GameSettings.MouseUI;
-        Input.SetMouse(position, 0, true);
-        if (touch) Input.SetTouches(new[] { new Touch { position = position, phase = TouchPhase.Began } });
+        Touch(position, TouchPhase.Began);
         Frame();
-        Input.SetMouse(position, 0, false);
-        if (touch) Input.SetTouches(new[] { new Touch { position = position, phase = TouchPhase.Ended } });
+        Touch(position, TouchPhase.Ended);
         Frame();
-        if (touch) Input.SetTouches(new Touch[0]);
+        Touch(position, TouchPhase.Canceled);
+    }
+
+    // A finger at a screen point (mouse button 0, and a touch where the game reads touches); Canceled lifts it.
+    static void Touch(Vector3 position, TouchPhase phase)
+    {
+        Input.SetMouse(position, 0, phase == TouchPhase.Began || phase == TouchPhase.Stationary);
+        if (GameSettings.MouseUI) return;
+        Input.SetTouches(phase == TouchPhase.Canceled ? new Touch[0] : new[] { new Touch { position = position, phase = phase } });
     }
 
     // Visible texts: each active text mesh by object path, then the last OnGUI pass.
