@@ -302,8 +302,8 @@ public static class CombatLevels
         d.m_dropChargeVelocityRight = new Vector3(8, 5, 0);
         d.m_thermoclineMaxSonarRangeReduction = 0.5f;
         d.m_subSightedPositionErrorMax = 100f;
-        d.m_sonarDetectChanceAtMinDist = 0.9f;
-        d.m_sonarDetectChanceAtMaxDist = 0.2f;
+        d.m_sonarDetectChanceAtMinDist = 90f;    // percent: compared with Random.Range(0, 100)
+        d.m_sonarDetectChanceAtMaxDist = 20f;
         d.m_sonarPositionErrorMax = 100f;
         d.m_zigzagTime = 20f;
         d.m_zigzagAngle = 30f;
@@ -432,6 +432,7 @@ public static class CombatLevels
     static GameObject DamageMapPrefab()
     {
         GameObject map = Prefab("GUIDamageMap", typeof(GUIDamageMap));
+        map.GetComponent<GUIDamageMap>().m_textString = "";    // Unity serializes a public string as "", never null
         map.transform.position = new Vector3(MenuLevels.Width / 2, MenuLevels.Height / 2, -30);
         Sliced(map, "BG", 900, 500, Vector3.zero);
         Text(map, "TextTitleMesh", "", new Vector3(0, 200, -1));

@@ -77,6 +77,11 @@ public static class Program
                     int cut = arg.LastIndexOf(' ');
                     Click(arg.Substring(0, cut).Trim(), Float(arg.Substring(cut + 1)));
                     break;
+                case "slide":
+                    int last = arg.LastIndexOf(' ');
+                    Slide(arg.Substring(0, last).Trim(), Float(arg.Substring(last + 1)));
+                    break;
+                case "swipe": Swipe(new Vector3(Float(args[0]), Float(args[1]), 0f), new Vector3(Float(args[2]), Float(args[3]), 0f)); break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
                     Input.PressKey(key);
@@ -173,6 +178,34 @@ public static class Program
         }
     }
 
+    // A slider (tk2dUIScrollbar) by object name or caption, dragged to VALUE (0..1).
+    static void Slide(string name, float value)
+    {
+        foreach (tk2dUIScrollbar bar in Live<tk2dUIScrollbar>())
+        {
+            if (bar.name != name && !bar.GetComponentsInChildren<tk2dTextMesh>().Any(t => Plain(t.text).Trim() == name)) continue;
+            bar.Value = value;
+            Frame();
+            return;
+        }
+        Console.WriteLine("no such slider: " + name);
+    }
+
+    // A finger dragged across the screen over a third of a second.
+    static void Swipe(Vector3 from, Vector3 to)
+    {
+        Touch(from, TouchPhase.Began);
+        Frame();
+        for (int i = 1; i <= 10; i++)
+        {
+            Touch(Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
+            Frame();
+        }
+        Touch(to, TouchPhase.Ended);
+        Frame();
+        Touch(to, TouchPhase.Canceled);
+    }
+
     // Text typed into the newest text entry on screen.
     static void Type(string text)
     {
@@ -193,7 +226,7 @@ public static class Program
     // A finger at a screen point (mouse button 0, and a touch where the game reads touches); Canceled lifts it.
     static void Touch(Vector3 position, TouchPhase phase)
     {
-        Input.SetMouse(position, 0, phase == TouchPhase.Began || phase == TouchPhase.Stationary);
+        Input.SetMouse(position, 0, phase == TouchPhase.Began || phase == TouchPhase.Moved || phase == TouchPhase.Stationary);
         if (GameSettings.MouseUI) return;
         Input.SetTouches(phase == TouchPhase.Canceled ? new Touch[0] : new[] { new Touch { position = position, phase = phase } });
     }

@@ -565,8 +565,7 @@ public class GUI2D : MonoBehaviour
         // Apply touch to rudder input
         if (SubMovement.m_touchControl)
         {
-            // Touch steering sets the input first. When toggle turn buttons are off, the
-            // held-button check below overwrites it every frame, even if no button is pressed.
+            // Touch steering sets the input first; a held turn button overrides it.
             m_rudderInput = Mathf.Clamp(SubMovement.GetTouchBearing(), -1f,1f);
         }
 
@@ -581,7 +580,7 @@ public class GUI2D : MonoBehaviour
             {
                 m_rudderInput = 1f;
             }
-            else
+            else if (!SubMovement.m_touchControl)
             { 
                 m_rudderInput = 0f;
             }

@@ -14,6 +14,12 @@ public class BattleTests : IDisposable
         return GameObject.Find(path).GetComponent<MeshFilter>().mesh.vertices.Length;
     }
 
+    static bool Wrench(string location)
+    {
+        return GameObject.Find("GUICamera/HUD/AnchorBottomRight/DamageIndicator: " + location + "/Repairs/WrenchGraphic")
+            .GetComponent<Renderer>().enabled;
+    }
+
     [Fact]
     public void FiringSpreadsSinksTheConvoyAndEndsTheMission()
     {
@@ -101,5 +107,41 @@ public class BattleTests : IDisposable
         Assert.Contains("ScoreCard/ScoreSheet/TopBar/Title: Score Card", output);
         Assert.True(output.Contains("Disengage from this convoy"), output);
         Assert.Contains("Mission over: Disengaged", output);
+    }
+
+    // A chart tap steers the sub with the default instant turn buttons: the idle buttons no longer cancel it.
+    [Fact]
+    public void ChartTapSteersTheSub()
+    {
+        Play.Run("RandomMission", "wait 1", "click View", "click Half", "tap 281 109", "wait 40");
+
+        Assert.InRange(SubMovement.Instance.transform.eulerAngles.y, 215f, 225f);
+    }
+
+    // A click on a damage indicator repairs that location first; holding one opens the damage map.
+    [Fact]
+    public void DamageIndicatorSetsRepairAndShowsTheMap()
+    {
+        Play.Run("RandomMission", "wait 5", "click DamageIndicator: rudder");
+        Assert.True(Wrench("rudder"));
+        Assert.False(Wrench("motors"));  // repaired first before the click (lowest index)
+
+        string output = Play.Run(null, "hold DamageIndicator: engines 1", "wait 1", "show", "click Close", "wait 1");
+        Assert.Contains("GUIDamageMap(Clone)/TextTitleMesh: Damage to Engines", output);
+        Assert.DoesNotContain("ERROR", output);
+    }
+
+    // A listening escort hears a submerged sub in range on sonar (the chances are percents) and pings it.
+    [Fact]
+    public void ListeningEscortPingsTheSub()
+    {
+        GameSettings.Instance.m_difficulty = GameSettings.e_Difficulty.Medium;
+        Play.Run("RandomMission", "click Dive", "wait 25");
+        ConvoyDestroyer escort = Convoy.Instance.m_convoyDestroyers[0];
+        escort.transform.position = SubMovement.Instance.transform.position + new Vector3(300, 0, 0);
+        escort.SetState(ConvoyDestroyer.e_destroyerState.submergedListen);
+        Play.Run(null, "wait 12");
+
+        Assert.True(GameStats.currentConvoy.subPinged > 0);
     }
 }
