@@ -134,7 +134,7 @@ public static class CombatLevels
         aft.transform.localEulerAngles = new Vector3(0, 180, 0);
         weapons.m_torpedoTubes = new[] { Child(sub, "TorpedoTubeBow", new Vector3(0, -1, 34)).transform, aft.transform };
 
-        Gun(sub, shell, new Vector3(0, 3, 10));
+        Gun(sub, shell, new Vector3(0, 6, 10));
         return sub;
     }
 
@@ -583,15 +583,17 @@ public static class CombatLevels
         GameObject tutorial = Child(hud, "Tutorial", Vector3.zero, typeof(Tutorial));
         Part(tutorial, "Arrow", new Vector3(640, 400, -5));
         MenuOn(Go("MenuTutorial", null, typeof(MenuTutorial)).GetComponent<MenuTutorial>());
-        Go("ConvoyStartPoint").transform.position = new Vector3(0, 0, 800);
+        // The training convoys start on the circle they sail around the sub, far enough off that none runs over it.
+        Go("ConvoyStartPoint").transform.position = new Vector3(0, 0, 1500);
         GameObject line = Go("WaypointsPatrolLine");
-        Child(line, "Waypoint01", new Vector3(-1000, 0, 800));
-        Child(line, "Waypoint02", new Vector3(1000, 0, 800));
+        // The line the training transports spawn on (z = 1000), so a moving one keeps its course east.
+        Child(line, "Waypoint01", new Vector3(-1000, 0, 1000));
+        Child(line, "Waypoint02", new Vector3(1000, 0, 1000));
         GameObject circle = Go("WaypointsCircle");
         for (int i = 0; i < 8; i++)
         {
             float a = i * Mathf.PI / 4f;
-            Child(circle, "Waypoint0" + (i + 1), new Vector3(600 * Mathf.Sin(a), 0, 600 * Mathf.Cos(a)));
+            Child(circle, "Waypoint0" + (i + 1), new Vector3(1500 * Mathf.Sin(a), 0, 1500 * Mathf.Cos(a)));
         }
     }
 

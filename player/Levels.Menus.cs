@@ -233,7 +233,7 @@ public static class MenuLevels
 
         Set(menu.GetComponent<ChallengeMenu>(), "m_challenges", new[] {
             Challenge(menu, 1, "Convoy Ambush", "Attack",
-                "A lightly escorted convoy crosses your path at noon.\nSink every transport.",
+                "A lightly escorted convoy crosses your path at noon.\nSink every ship, escorts too.",
                 Lighting.e_TimeOfDay.Daytime, Lighting.e_LightRig.Clear, -1, -1, -1, false),
             Challenge(menu, 2, "Night Raid", "Stealth attack",
                 "Slip past the escorts in the dark with six torpedoes\nand no deck gun ammunition.",
