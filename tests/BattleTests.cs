@@ -144,4 +144,24 @@ public class BattleTests : IDisposable
 
         Assert.True(GameStats.currentConvoy.subPinged > 0);
     }
+
+    // An escort running over the submerged sub drops charges: they explode at the sub's depth, damage it, and count.
+    [Fact]
+    public void DepthChargesExplodeAtTheSubAndCount()
+    {
+        GameSettings.Instance.m_difficulty = GameSettings.e_Difficulty.Medium;
+        Play.Run("RandomMission", "click Dive", "wait 25");
+        ConvoyDestroyer escort = Convoy.Instance.m_convoyDestroyers[0];
+        Vector3 sub = SubMovement.Instance.transform.position;
+        escort.transform.position = sub + new Vector3(0, 0, -60);
+        escort.transform.rotation = Quaternion.identity;
+        escort.SubSighted(sub);
+        escort.SetState(ConvoyDestroyer.e_destroyerState.dropCharges);
+        string output = Play.Run(null, "wait 15");
+
+        Assert.True(GameStats.currentConvoy.depthChargesDropped > 0);
+        Assert.True(GameStats.currentConvoy.depthChargeDamageTaken > 0);
+        Assert.True(DepthCharge.s_lastNoiseTime > 25f);
+        Assert.DoesNotContain("ERROR", output);
+    }
 }
