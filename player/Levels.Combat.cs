@@ -51,7 +51,8 @@ public static class CombatLevels
             Child(GameObject.Find("Lighting"), rig, Vector3.zero).AddComponent<Light>().type = LightType.Directional;
         if (GameObject.Find("GameStats") == null) Go("GameStats", null, typeof(GameStats));
         Go("PoolMgr", null, typeof(PoolMgr));
-        Set(Go("FXManager", null, typeof(FXManager)).GetComponent<FXManager>(), "m_effects", Effects());
+        Transform[] effects = Effects();
+        Set(Go("FXManager", null, typeof(FXManager)).GetComponent<FXManager>(), "m_effects", effects);
         ShipDatabase(shell);
         Go("Startup", null, typeof(Convoy));
 
@@ -61,6 +62,8 @@ public static class CombatLevels
 
         Tracks(sub);
         GameObject hud = Hud(gui);
+        // The marker over the ship selected in the ship-info card.
+        UnityEngine.Object.Instantiate(effects[(int)FXManager.FxType.HUDShipMarker]).name = "HUDShipMarker";
         EngineHost.Register("ImplosionEffect", ImplosionPrefab());
         EngineHost.Register("GUIDamageMap", DamageMapPrefab());
         return hud;

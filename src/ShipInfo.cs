@@ -443,7 +443,7 @@ public class ShipInfo : MonoBehaviour
 			{
 				float timePatTarget = torpedo.GetTimeToTarget();
 				
-				if(timePatTarget < timeToImpact || timeToImpact < 0)
+				if(timePatTarget >= 0 && (timePatTarget < timeToImpact || timeToImpact < 0))
 				{
 					timeToImpact = timePatTarget;
 				}

@@ -139,7 +139,7 @@ public class SinkShip : MonoBehaviour
         m_soundPlaying = true;
         SoundManager.Instance.PlayClipOnGameObject(gameObject, "ShipSinking01", 1500);
         Vector3 noiseSpawn = new Vector3(gameObject.transform.position.x, 0, gameObject.transform.position.z);
-        Vector3 noiseOrientation = new Vector3(0, gameObject.transform.rotation.y, 0);
+        Vector3 noiseOrientation = new Vector3(0, gameObject.transform.eulerAngles.y, 0);
         FXManager.Instance.AddFXAtPosition(FXManager.FxType.BoilingWater, noiseSpawn, noiseOrientation);
       }
       if (m_sinkSpeed < m_fastsinkspeed)

@@ -10,10 +10,7 @@ public class Torpedo : MonoBehaviour
 {
 	public static int	m_damage = 250;
 	public static float	m_armingDistance = 250;
-	/// <summary>
-	/// Shared by all torpedoes, so the last SetSpeed call sets the drag every torpedo uses.
-	/// </summary>
-	private static float m_drag;
+	private float m_drag;
 	
 	private static float m_dudChance = 0.125f;
 	private bool m_dud;
@@ -58,10 +55,6 @@ public class Torpedo : MonoBehaviour
 			return;
 		}
 
-		// Hide the torpedo
-		m_chartBracket.SetActive(false);
-		m_torpedoMesh.SetActive(false);
-		
 		ShipCollision shipCollision = other.GetComponent<ShipCollision>();
 		if (!shipCollision)
 		{
@@ -71,6 +64,10 @@ public class Torpedo : MonoBehaviour
 		{
 			return;
 		}
+
+		// Hide the torpedo
+		m_chartBracket.SetActive(false);
+		m_torpedoMesh.SetActive(false);
 
 		ShipInfo otherShipInfo = ShipInfo.Get(shipCollision);
 		
@@ -228,6 +225,9 @@ public class Torpedo : MonoBehaviour
 		}
 		
 		m_detonated = false;
+		m_spotted = false;
+		m_notifiedShips.Clear();
+		m_targetShip = null;
 		m_climbRate = m_maxClimbRate * GameSettings.m_globalSpeedMultiplier;
 		// Lifetime scales inversely with game speed: a multiplier of 2 gives 90 seconds instead of
 		// 180.

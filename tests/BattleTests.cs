@@ -164,4 +164,64 @@ public class BattleTests : IDisposable
         Assert.True(DepthCharge.s_lastNoiseTime > 25f);
         Assert.DoesNotContain("ERROR", output);
     }
+
+    static bool MeshShown(Torpedo t) { return t.transform.FindChild("Torpedo01Mesh").gameObject.activeSelf; }
+
+    // A salvo's torpedoes stay shown when they leave the tube (touching the sub's own hull is no hit); after one of
+    // them hits, a miss still slows down once its run is over (each torpedo keeps its own drag).
+    [Fact]
+    public void TorpedoesStayShownAndAMissSlowsAfterItsRun()
+    {
+        Play.Run("RandomMission", "wait 5", "hold Fire 1", "wait 10");
+        Torpedo[] salvo = UnityEngine.Object.FindObjectsOfType<Torpedo>();
+        Assert.Equal(3, salvo.Length);
+        Assert.All(salvo, t => Assert.True(MeshShown(t)));
+
+        Play.Run(null, "wait 80");
+        Assert.Contains(salvo, t => t.GetSpeed() == 0f);
+        Play.Run(null, "wait 98");
+        Torpedo miss = UnityEngine.Object.FindObjectsOfType<Torpedo>().Single();
+        Assert.InRange(miss.GetSpeed(), 0f, 12f);
+    }
+
+    // A torpedo taken again from the pool starts unspotted and alerts an escort that saw it on an earlier run.
+    [Fact]
+    public void ReusedTorpedoAlertsEscortsAgain()
+    {
+        GameSettings.Instance.m_difficulty = GameSettings.e_Difficulty.Hard;
+        Play.Run("RandomMission", "wait 5", "click Fire", "wait 3");
+        Torpedo torpedo = UnityEngine.Object.FindObjectsOfType<Torpedo>().Single();
+        ConvoyDestroyer escort = Convoy.Instance.m_convoyDestroyers[0];
+        escort.transform.position = torpedo.transform.position + torpedo.transform.right * 150;
+        Play.Run(null, "wait 2");
+        Assert.True(torpedo.m_spotted);
+
+        PoolMgr.Pool.Despawn(torpedo.transform);
+        Play.Run(null, "wait 20", "click Fire", "wait 3");
+        Assert.Same(torpedo, UnityEngine.Object.FindObjectsOfType<Torpedo>().Single());
+        Assert.False(torpedo.m_spotted);
+        escort.transform.position = torpedo.transform.position + torpedo.transform.right * 150;
+        string output = Play.Run(null, "wait 2", "show");
+        Assert.Contains("NotificationBar/Text: Torpedo seen!", output);
+    }
+
+    // The marker over the target shows the soonest impact of the spread's torpedoes still closing on it,
+    // also once another has passed the ship.
+    [Fact]
+    public void ImpactTimeIsTheSoonestTorpedoStillClosing()
+    {
+        Play.Run("RandomMission", "wait 5", "hold Fire 1");
+        ShipInfo ship = SubWeapons.Instance.m_targetShipInfo;
+        bool seen = false;
+        for (int i = 0; i < 150 && !seen; i++)
+        {
+            Play.Run(null, "wait 1");
+            float[] times = ship.m_targetedTorpedoes.Where(t => t).Select(t => t.GetTimeToTarget()).ToArray();
+            if (!times.Contains(-1f) || times.All(t => t < 0f)) continue;
+            seen = true;
+            Assert.Equal(times.Where(t => t >= 0f).Min(), ship.GetTimeToTorpedoImpact());
+            Assert.Contains(" | 00:0", Play.Run(null, "show"));
+        }
+        Assert.True(seen);
+    }
 }
