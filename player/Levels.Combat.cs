@@ -453,7 +453,8 @@ public static class CombatLevels
 
     static GameObject Hud(GameObject gui)
     {
-        GameObject g = Go("GUI2D", null, typeof(GUI2D), typeof(GUIMenu), typeof(GUIShipInfo), typeof(GUIDebug));
+        // GUIMenu updates before GUI2D, so the Escape that opens the menu is not also read as the menu's Back.
+        GameObject g = Go("GUI2D", null, typeof(GUIMenu), typeof(GUI2D), typeof(GUIShipInfo), typeof(GUIDebug));
         MenuOn(g.GetComponent<GUIMenu>());
         Set(g.GetComponent<GUI2D>(), "m_damagePrefab", DamageIndicatorPrefab());
 

@@ -224,4 +224,14 @@ public class BattleTests : IDisposable
         }
         Assert.True(seen);
     }
+
+    // Escape opens the pause menu; a second Escape asks to quit.
+    [Fact]
+    public void EscapeOpensThePauseMenuThenAsksToQuit()
+    {
+        string first = Play.Run("RandomMission", "wait 2", "key Escape", "wait 1", "show");
+        Assert.Contains("MenuButton(Clone)/Text: Resume", first);
+        Assert.DoesNotContain("Quit to main menu?", first);
+        Assert.Contains("Quit to main menu?", Play.Run(null, "key Escape", "wait 1", "show"));
+    }
 }
