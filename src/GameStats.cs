@@ -400,13 +400,15 @@ public class GameStats : MonoBehaviour
   }
 
   /// <summary>
-  /// Static method named Start. It resets the game's start time and clears the convoy list. It is
-  /// called directly and is not Unity's per-instance Start message.
+  /// Static method named Start. It resets the game's start time, the convoy list and counts, and the
+  /// resupplies. It is called directly and is not Unity's per-instance Start message.
   /// </summary>
   public static void Start()
   {
     Instance.startTime = System.DateTime.Now;
     Instance.Convoys = new List<ConvoyStats>();
+    Instance.convoyCount = 0;
+    Instance.resupplies = 0;
   }
 
   /// <summary>

@@ -180,4 +180,25 @@ public class PatrolTests : IDisposable
         Play.Run(null, "load Patrol", "wait 0.1");   // the map comes back (as after a battle)
         Assert.Equal(3000f, GameObject.Find("Convoy Spotted Markers/" + late).GetComponent<ConvoySpotMarker>().m_birthtime);
     }
+
+    // A second patrol in the same session counts only its own convoys and shots in its stats box.
+    [Fact]
+    public void ASecondPatrolCountsOnlyItsOwnStats()
+    {
+        string[] stats = new string[2];
+        for (int n = 0; n < 2; n++)
+        {
+            Play.Run(n == 0 ? "Wrapper" : null, "click New Patrol", "click Easy", "wait 8", "tap 256 192", "wait 4",
+                "click Yes", "wait 5", "click Fire", "wait 1", "click Menu", "click Disengage", "click Yes", "wait 1");
+            WaitFor("Return to base and complete your Patrol?", 15);
+            string o = Play.Run(null, "click Yes", "wait 2", "click Close", "wait 2", "show");
+            stats[n] = o.Split('\n').First(l => l.Contains("Game Statistics"));
+            Play.Run(null, "click OK", "wait 2");
+        }
+        foreach (string box in stats)
+        {
+            Assert.Contains("convoys encountered: 2 ", box);
+            Assert.Contains("torpedoes hit/fired: 0/1 ", box);
+        }
+    }
 }
