@@ -6,7 +6,7 @@ using Xunit;
 // The battle level (RandomMission) played through the start's commands, and the rules it rests on.
 public class BattleTests : IDisposable
 {
-    public BattleTests() { Play.Reset(); UnityEngine.Random.seed = 0; }
+    public BattleTests() { Play.Reset(); }
     public void Dispose() { EngineHost.Reset(); }
 
     static int Vertices(string path)

@@ -6,7 +6,7 @@ using Xunit;
 // Issue 11: a patrol played from the title menu, and the rules it rests on.
 public class PatrolTests : IDisposable
 {
-    public PatrolTests() { Play.Reset(); UnityEngine.Random.seed = 0; }   // each test plays as a fresh start does
+    public PatrolTests() { Play.Reset(); }
     public void Dispose() { EngineHost.Reset(); }
 
     // Waits (at most `seconds`) until the output shows `text`; answers convoy reports with No on the way.

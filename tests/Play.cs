@@ -23,10 +23,11 @@ public static class Play
         return output.ToString();
     }
 
-    // A fresh engine and an empty save folder.
+    // A fresh engine, random numbers as at a fresh start, and an empty save folder.
     public static void Reset()
     {
         EngineHost.Reset();
+        UnityEngine.Random.seed = 0;
         if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
     }
 
