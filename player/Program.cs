@@ -18,6 +18,7 @@ public static class Program
         {
             if (!Execute(line)) break;
         }
+        EngineHost.Quit();
         return 0;
     }
 

@@ -63,7 +63,5 @@ namespace UnityEngine
 
         /// <summary>Outside a frame the level loads at once; during a frame, at the end of that frame.</summary>
         public static void LoadLevel(string name) { EngineHost.LoadLevel(name); }
-
-        public static void Quit() { EngineHost.Quit(); }
     }
 }

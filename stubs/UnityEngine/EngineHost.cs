@@ -34,9 +34,6 @@ namespace UnityEngine
             set { s_persistentDataPath = value; }
         }
 
-        /// <summary>True once Application.Quit() was called (or Quit() by the host).</summary>
-        public static bool QuitRequested { get; private set; }
-
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
@@ -140,7 +137,6 @@ namespace UnityEngine
             s_building = 0;
             s_quitSent = false;
             s_fixedAccum = 0;
-            QuitRequested = false;
             Application.s_loadedLevelName = "";
             Application.s_loadedLevel = 0;
             Time.Reset();
@@ -163,10 +159,9 @@ namespace UnityEngine
             s_resources[resourcePath] = asset;
         }
 
-        /// <summary>Sends OnApplicationQuit to every behaviour (once) and marks the run as ending.</summary>
+        /// <summary>Sends OnApplicationQuit to every behaviour (once): the host ends the run.</summary>
         public static void Quit()
         {
-            QuitRequested = true;
             if (s_quitSent) return;
             s_quitSent = true;
             foreach (MonoBehaviour b in s_behaviours.ToArray())
