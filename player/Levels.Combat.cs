@@ -56,12 +56,13 @@ public static class CombatLevels
         ShipDatabase(shell);
         Go("Startup", null, typeof(Convoy));
 
+        // The HUD first: GUI2D reads the controls before SubMovement scales and applies them in the same frame.
+        GameObject hud = Hud(gui);
         GameObject sub = Sub(shell);
         Cameras();
         Ocean();
 
         Tracks(sub);
-        GameObject hud = Hud(gui);
         // The marker over the ship selected in the ship-info card.
         UnityEngine.Object.Instantiate(effects[(int)FXManager.FxType.HUDShipMarker]).name = "HUDShipMarker";
         EngineHost.Register("ImplosionEffect", ImplosionPrefab());
@@ -488,7 +489,7 @@ public static class CombatLevels
         Text(target, "AscendDepthTargetText", "", new Vector3(60, 60, 0));
         Text(target, "DiveDepthTargetText", "", new Vector3(60, -60, 0));
 
-        // Rudder, compass, view.
+        // Rudder, compass, view; the view column stands left of where GUI2D stacks the damage indicators (x 869..1019).
         GameObject left = HudButton(hud, "RudderLeft", "Left", g, "RudderLeftButtonPressed", new Vector3(380, 60, 0));
         left.AddComponent<tk2dUIToggleButton>();
         Child(left, "TurnLeft", Vector3.zero);
@@ -497,17 +498,17 @@ public static class CombatLevels
         Part(compass, "CompassRotary", new Vector3(0, 0, -1));
         Part(compass, "CompassBoat", new Vector3(0, 0, -2));
         Text(hud, "ViewBearing", "", new Vector3(512, 120, 0));
-        Sliced(HudButton(hud, "ViewToggle", "View", g, "ViewToggleButtonPressed", new Vector3(960, 700, 0)),
+        Sliced(HudButton(hud, "ViewToggle", "View", g, "ViewToggleButtonPressed", new Vector3(820, 700, 0)),
             "ViewToggleButtonGraphic", 60, 60, new Vector3(0, 0, -2));
-        HudButton(hud, "CenterView", "Center", g, "CenterViewButtonPressed", new Vector3(960, 640, 0));
-        HudButton(hud, "ZoomIn", "Zoom +", g, "ZoomInButtonPressed", new Vector3(960, 580, 0));
-        HudButton(hud, "ZoomOut", "Zoom -", g, "ZoomOutButtonPressed", new Vector3(960, 520, 0));
-        Text(hud, "ZoomText", "1X", new Vector3(880, 580, 0));
-        GameObject timeScale = HudButton(hud, "TimeScale", "Faster", g, "TimeScaleButtonPressed", new Vector3(960, 460, 0));
+        HudButton(hud, "CenterView", "Center", g, "CenterViewButtonPressed", new Vector3(820, 640, 0));
+        HudButton(hud, "ZoomIn", "Zoom +", g, "ZoomInButtonPressed", new Vector3(820, 580, 0));
+        HudButton(hud, "ZoomOut", "Zoom -", g, "ZoomOutButtonPressed", new Vector3(820, 520, 0));
+        Text(hud, "ZoomText", "1X", new Vector3(740, 580, 0));
+        GameObject timeScale = HudButton(hud, "TimeScale", "Faster", g, "TimeScaleButtonPressed", new Vector3(820, 460, 0));
         Text(timeScale, "TimeScaleText", "1x", new Vector3(-80, 0, 0));
         Sliced(timeScale, "FractionQuarter", 30, 30, new Vector3(-80, 0, -1));
         Sliced(timeScale, "FractionHalf", 30, 30, new Vector3(-80, 0, -1));
-        HudButton(hud, "TimeScaleDown", "Slower", g, "TimeScaleDownButtonPressed", new Vector3(960, 400, 0));
+        HudButton(hud, "TimeScaleDown", "Slower", g, "TimeScaleDownButtonPressed", new Vector3(820, 400, 0));
         HudButton(hud, "ToggleMenu", "Menu", g, "MenuButtonPressed", new Vector3(960, 760, 0));
         Part(hud, "BridgeReticleMesh", new Vector3(512, 384, 5));
 

@@ -21,6 +21,7 @@ public static class MenuLevels
     // Shared objects; returns the level's GUI camera "GUICamera" (put a level's HUD under it, do not make another).
     public static GameObject Common()
     {
+        Go("ES2Init", null, typeof(ES2Init));   // first: its Awake fills Easy Save's serializer table
         if (s_prefabs == null || s_prefabs[0] == null) s_prefabs = DialogPrefabs();
         // The persistent ones (DontDestroyOnLoad) come once; later scenes would only destroy their copies.
         if (GameObject.Find("PrefabManager") == null)
@@ -33,9 +34,10 @@ public static class MenuLevels
         Set(sound.GetComponent<SoundManager>(), "audioClips", Clips());
         Set(sound.GetComponent<SoundManager>(), "audioGroups", new SoundManager.AudioGroup[0]);
 
-        // Its centre is at the middle of the native screen, so world x, y are GUI pixels (origin bottom left).
+        // Its centre is at the middle of the native screen, so world x, y are GUI pixels (origin bottom left); the GUI's
+        // touch rays (100 deep) reach the HUD and the damage indicators GUI2D places at z = 1.
         GameObject gui = Go("GUICamera", null, typeof(Camera), typeof(tk2dCamera), typeof(AudioListener));
-        gui.transform.position = new Vector3(Width / 2, Height / 2, -100);
+        gui.transform.position = new Vector3(Width / 2, Height / 2, -50);
         gui.GetComponent<Camera>().orthographic = true;
         gui.GetComponent<Camera>().orthographicSize = Height / 2;
         gui.GetComponent<tk2dCamera>().NativeResolution = new Vector2(Width, Height);
@@ -203,6 +205,8 @@ public static class MenuLevels
     static void Wrapper()
     {
         GameObject gui = Common();
+        // Continue Patrol loads the saved convoys, whose counts are per ship type of "ShipDatabase".
+        CombatLevels.ShipDatabase(CombatLevels.ShellPrefab());
         MenuOn(Go("MenuWrapper", null, typeof(MenuWrapper)).GetComponent<MenuWrapper>());
 
         GameObject menu = Go("ChallengeMenu", null, typeof(ChallengeMenu));
@@ -300,8 +304,10 @@ public static class MenuLevels
         pc.m_xOffset = 100;
         pc.m_shiftXOffset = 0;
 
-        // The header and buttons in GUI pixels (tagged "GUI": a press there does not move the sub).
+        // The header and buttons in GUI pixels (tagged "GUI": a press there does not move the sub), in front of the
+        // map's bounds box, so the GUI camera's hit test meets a button first.
         gui = Go("GUI");
+        gui.transform.position = new Vector3(0, 0, -10);
         GameObject header = Child(gui, "Header", new Vector3(0, Height - 40, -1));
         Text(header, "TimeText", "", new Vector3(100, 0, 0));
         Text(header, "FuelTextShadow", "", new Vector3(402, -2, 1));

@@ -119,21 +119,22 @@ public static class Program
         tk2dUIItem item = FindButton(name);
         if (item != null)
         {
-            // The finger is on the screen at the button's place too, where the game's own hit tests look.
+            // The finger is on the screen at the button's place too, where the game's own hit tests look; a button
+            // with no camera above it is only pressed.
             Camera camera = item.GetComponentInParent<Camera>();
-            Vector3 at = camera != null ? camera.WorldToScreenPoint(item.transform.position) : Input.mousePosition;
-            Touch(at, TouchPhase.Began);
+            Vector3 at = camera != null ? camera.WorldToScreenPoint(item.transform.position) : Vector3.zero;
+            if (camera != null) Touch(at, TouchPhase.Began);
             item.SimulateDown();
             Frame();
             if (seconds > 0f)
             {
-                Touch(at, TouchPhase.Stationary);
+                if (camera != null) Touch(at, TouchPhase.Stationary);
                 Frames(seconds);
             }
-            Touch(at, TouchPhase.Ended);
+            if (camera != null) Touch(at, TouchPhase.Ended);
             item.SimulateUpClick();
             Frame();
-            Touch(at, TouchPhase.Canceled);
+            if (camera != null) Touch(at, TouchPhase.Canceled);
             return;
         }
         if (GUI.Shown.Contains(name))

@@ -38,6 +38,7 @@ public class Average : MonoBehaviour
 		}
 
 		m_sampleIndex = 0;
+		m_sampleSum = 0.0f;
 	}
 	
 	//Calculate average by removing last sample at m_sampleIndex and adding the newly read sample

@@ -24,7 +24,7 @@ public class ConvoySpotMarker : MonoBehaviour {
 		
 		float alpha = 1.0f - (Patrol.Instance.m_progress - m_birthtime)/m_lifetime;
 		if (alpha <= 0) {
-			Destroy(gameObject);
+			Remove();
 			return;
 		}
 		

@@ -146,9 +146,9 @@ public class GameStats : MonoBehaviour
       writer.Save(false);
     }
 
-    // Going through currentConvoy will add a convoy if the list is empty, so saving can itself
-    // create a record.
-    Instance.SaveConvoy(GameStats.currentConvoy);
+    // Only an existing convoy is saved: going through currentConvoy on an empty list would create one.
+    if (Convoys.Count > 0)
+      Instance.SaveConvoy(GameStats.currentConvoy);
   }
 
   /// <summary>

@@ -232,8 +232,13 @@ public class Tutorial : MonoBehaviour {
 		GUIInfoBox.Instance.Show(item.GetTextString(), size, xOffset);
 		// This polls once per frame. If an item has an empty name and no condition, its condition
 		// is always false, so only the OK button can end that step.
-		while (!item.condition.Invoke() && !GUIInfoBox.Instance.m_OK) {
+		while (item.TutorialID == m_tutorialID && !item.condition.Invoke() && !GUIInfoBox.Instance.m_OK) {
 			yield return 0;
+		}
+		// A step of a chapter that is no longer current ends without touching the new chapter's box.
+		if (item.TutorialID != m_tutorialID) {
+			if (item.pause) GameSettings.Instance.Unpause();
+			yield break;
 		}
 		StopPointing(item.TutorialID);
 		GUIInfoBox.Instance.Close();

@@ -113,9 +113,28 @@ public class BattleTests : IDisposable
     [Fact]
     public void ChartTapSteersTheSub()
     {
-        Play.Run("RandomMission", "wait 1", "click View", "click Half", "tap 281 109", "wait 40");
+        Play.Run("RandomMission", "wait 1", "click View", "click Half", "tap 281 109", "wait 60");
 
         Assert.InRange(SubMovement.Instance.transform.eulerAngles.y, 215f, 225f);
+    }
+
+    // The rudder buttons turn the sub at its yaw rate: half as fast with the rudder damaged, not at all when offline.
+    [Fact]
+    public void RudderDamageSlowsAndStopsTheTurn()
+    {
+        float[] turned = new float[3];
+        for (int state = 0; state < 3; state++)
+        {
+            Play.Reset();
+            Play.Run("RandomMission", "wait 1", "click Full", "wait 10");
+            SubDamage.Instance.m_locations[(int)SubDamage.e_Location.rudder].damageState = (SubDamage.e_DamageState)state;
+            float heading = SubMovement.Instance.transform.eulerAngles.y;
+            Play.Run(null, "hold RudderLeft 3");
+            turned[state] = Mathf.DeltaAngle(SubMovement.Instance.transform.eulerAngles.y, heading);
+        }
+        Assert.InRange(turned[0], 30f, 40f);
+        Assert.InRange(turned[1], turned[0] * 0.45f, turned[0] * 0.55f);
+        Assert.Equal(0f, turned[2], 1);
     }
 
     // A click on a damage indicator repairs that location first; holding one opens the damage map.

@@ -59,6 +59,9 @@ public class HelperTests : IDisposable
         Assert.Equal(6f, average.GetAverage());
         Assert.Equal(12f, average.GetAverageAtIndex(0));
         Assert.Equal(0f, average.GetAverageAtIndex(4));
+        average.InitAverage(0);   // a new start forgets the old sum
+        average.UpdateAverage(7);
+        Assert.Equal(7f, average.GetAverage());
     }
 
     [Fact]

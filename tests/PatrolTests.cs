@@ -42,7 +42,7 @@ public class PatrolTests : IDisposable
         Assert.Contains("Return to base and complete your Patrol?", o);
         o = Play.Run(null, "click Yes", "wait 2", "show", "click Close", "wait 2", "show", "click OK", "wait 2", "show");
         Assert.Contains("Patrol Ended. Final Score:", o);
-        Assert.Contains("Game Statistics:", o);
+        Assert.Contains("convoys encountered: 1 ", o);   // spotting and saving made no record of its own
         Assert.Contains("MenuWrapperRoot/MenuButton(Clone)/Text: New Patrol", o);
         Assert.DoesNotContain("Continue Patrol", o.Substring(o.LastIndexOf("Loading level Wrapper")));
         Assert.DoesNotContain("EXCEPTION", o);
@@ -181,6 +181,52 @@ public class PatrolTests : IDisposable
         Assert.Equal(3000f, GameObject.Find("Convoy Spotted Markers/" + late).GetComponent<ConvoySpotMarker>().m_birthtime);
     }
 
+    // A patrol saved at the end of a battle continues after the game is quit on the map and started again (its
+    // convoy's counts need the ship types).
+    [Fact]
+    public void APatrolSavedAfterABattleContinuesAfterARestart()
+    {
+        Play.Run("Wrapper", "click New Patrol", "click Easy", "wait 8", "tap 256 192", "wait 4", "click Yes", "wait 5",
+            "click Fire", "wait 1", "click Menu", "click Disengage", "click Yes");
+        float progress = Patrol.Instance.m_progress, fuel = Patrol.Instance.m_fuel;
+        Play.Run(null, "wait 1");
+        EngineHost.Quit();
+        EngineHost.Reset();   // a restart keeps only the saved files
+        string o = Play.Run("Wrapper", "click Continue Patrol", "wait 0.1", "show");
+        Assert.Contains("Loading Convoy #1", o);
+        Assert.InRange(Patrol.Instance.m_progress, progress, progress + 100);
+        Assert.InRange(Patrol.Instance.m_fuel, fuel - 1, fuel);
+        Assert.Contains("GUI/AmmoBar/AmmoText: torpedoes: 24 ", o);
+        Assert.DoesNotContain("ERROR", o);
+    }
+
+    // Opening and closing the map's menu, or a tap on its ammunition bar, leaves the sub's course alone.
+    [Fact]
+    public void TheMapsButtonsLeaveTheCourseAlone()
+    {
+        Play.Run("Wrapper", "click New Patrol", "click Easy", "wait 0.5");
+        TapAt(new Vector3(200, 100, 0));
+        Vector3 course = Patrol.Instance.m_targetDestination;
+        Play.Run(null, "click Menu", "click Resume", "tap 512 30", "wait 0.5");
+        Assert.Equal(course, Patrol.Instance.m_targetDestination);
+    }
+
+    // An expired convoy report leaves the lists, so a long patrol always finds a free map point.
+    [Fact]
+    public void AnExpiredConvoyReportLeavesTheLists()
+    {
+        Play.Run("Wrapper", "click New Patrol", "click Easy", "wait 0.5");
+        Patrol p = Patrol.Instance;
+        Assert.NotEmpty(p.m_convoyReports);
+        p.m_progress = 240 * 60 + 100;   // past the first reports' lifetime
+        p.m_nextConvoyReportedTime = 1000000;   // no new report or encounter meanwhile
+        p.m_timeToNextEncounter = 1e6f;
+        Play.Run(null, "wait 0.2");
+        Assert.Empty(p.m_convoyReports);
+        Assert.Empty(p.m_convoyReportTimes);
+        Assert.Equal(0, GameObject.Find("Convoy Spotted Markers").transform.childCount);
+    }
+
     // A second patrol in the same session counts only its own convoys and shots in its stats box.
     [Fact]
     public void ASecondPatrolCountsOnlyItsOwnStats()
@@ -197,7 +243,7 @@ public class PatrolTests : IDisposable
         }
         foreach (string box in stats)
         {
-            Assert.Contains("convoys encountered: 2 ", box);
+            Assert.Contains("convoys encountered: 1 ", box);
             Assert.Contains("torpedoes hit/fired: 0/1 ", box);
         }
     }

@@ -11,8 +11,8 @@ public class TrainingTests : IDisposable
     public void Dispose() { Play.Reset(); }
 
     // Screen points of the HUD controls the steps name (the HUD is laid out in GUI pixels).
-    const string RudderLeft = "tap 380 60", RudderRight = "tap 640 60", Compass = "tap 512 60", ZoomIn = "tap 960 580",
-        ViewToggle = "tap 960 700", CenterView = "tap 960 640", TimeScale = "tap 960 460";
+    const string RudderLeft = "tap 380 60", RudderRight = "tap 640 60", Compass = "tap 512 60", ZoomIn = "tap 820 580",
+        ViewToggle = "tap 820 700", CenterView = "tap 820 640", TimeScale = "tap 820 460";
 
     static string Throttle(int i) { return "tap 60 " + (240 + 60 * i); }
 
@@ -63,6 +63,29 @@ public class TrainingTests : IDisposable
         Assert.Contains("Tip: Tap the compass", BoxText());
         Play.Run(null, "wait 5");
         Assert.Contains("Tip: Tap the compass", BoxText());
+    }
+
+    // A step of a chapter left from the menu ends without closing the next chapter's box.
+    [Fact]
+    public void AChapterChosenMidStepIsNotClosedByTheOldStepsControl()
+    {
+        Play.Run("Wrapper", "click Training", "wait 2", "click Intro and Navigation");
+        Play.Run(null, Steps("click OK", "click OK", "wait 0"));
+        Assert.Contains("Navigation: Turning", BoxText());
+        Play.Run(null, "click Menu", "wait 1", "click Damage and repairing", "wait 2", RudderLeft, "wait 3");
+        Assert.Contains("Damage | War is hell.", BoxText());
+    }
+
+    // The damage chapter's steps that name an indicator end when that indicator is pressed.
+    [Fact]
+    public void DamageIndicatorStepsEndOnTheirIndicator()
+    {
+        Play.Run("Wrapper", "click Training", "wait 2", "click Damage and repairing", "wait 2.5", "click OK", "wait 3");
+        Assert.Contains("bow torpedo tubes took a hit", BoxText());
+        Play.Run(null, "click DamageIndicator: bowTorpedo", "wait 5");
+        Assert.Contains("Ouch.", BoxText());
+        Play.Run(null, "click DamageIndicator: motors", "wait 2");
+        Assert.Contains("stacked from top to bottom", BoxText());
     }
 
     [Fact]

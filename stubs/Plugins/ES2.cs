@@ -190,18 +190,8 @@ public abstract class ES2Type
 
 public static class ES2TypeManager
 {
-    static Dictionary<Type, ES2Type> table;
-
-    // ES2Init.Init replaces the whole table; until then it holds the types of this assembly.
-    public static Dictionary<Type, ES2Type> types
-    {
-        get
-        {
-            if (table == null) table = DefaultTypes();
-            return table;
-        }
-        set { table = value; }
-    }
+    // Filled by ES2Init (placed in every level).
+    public static Dictionary<Type, ES2Type> types;
 
     // The type's own ES2Type; an enum uses the one kept under System.Enum.
     internal static ES2Type GetES2Type(Type type)
@@ -218,22 +208,5 @@ public static class ES2TypeManager
         if (type.IsArray) return type.GetElementType();
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return type.GetGenericArguments()[0];
         return null;
-    }
-
-    static Dictionary<Type, ES2Type> DefaultTypes()
-    {
-        ES2Type[] all =
-        {
-            new ES2_Vector2(), new ES2_Vector3(), new ES2_Vector4(), new ES2_Texture2D(), new ES2_Quaternion(),
-            new ES2_Mesh(), new ES2_Color(), new ES2_Color32(), new ES2_Material(), new ES2_Rect(), new ES2_Bounds(),
-            new ES2_Transform(), new ES2_BoxCollider(), new ES2_CapsuleCollider(), new ES2_SphereCollider(),
-            new ES2_MeshCollider(), new ES2_bool(), new ES2_byte(), new ES2_char(), new ES2_decimal(), new ES2_double(),
-            new ES2_float(), new ES2_int(), new ES2_long(), new ES2_short(), new ES2_string(), new ES2_uint(),
-            new ES2_ulong(), new ES2_ushort(), new ES2_Enum(), new ES2_Matrix4x4(), new ES2_BoneWeight(),
-            new ES2_SkinnedMeshRenderer(), new ES2_sbyte()
-        };
-        Dictionary<Type, ES2Type> result = new Dictionary<Type, ES2Type>();
-        foreach (ES2Type es2Type in all) result[es2Type.type] = es2Type;
-        return result;
     }
 }

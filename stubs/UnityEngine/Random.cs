@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random (engine not available here). Deterministic: the same seed gives the same run.
+// Stand-in for Unity's Random (engine not available here). The same seed gives the same run.
 namespace UnityEngine
 {
 	public static class Random
@@ -6,7 +6,8 @@ namespace UnityEngine
 		static int s_seed;
 		static uint s0, s1, s2, s3;
 
-		static Random() { seed = 0; }
+		// Each start seeds from the clock, as the engine does (tests set their own seed).
+		static Random() { seed = (int)System.DateTime.Now.Ticks; }
 
 		/// <summary>Setting the seed restarts the sequence.</summary>
 		public static int seed
