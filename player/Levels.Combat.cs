@@ -1,5 +1,6 @@
 // The start's battle levels, as their Unity scenes held them: "RandomMission", "Challenge01".."03" (the same
-// battle; the challenge's settings come from GameSettings.GetChallenge()) and the training level "Tutorial".
+// battle, each challenge with its own convoy; its settings come from GameSettings.GetChallenge()) and the training
+// level "Tutorial".
 using System;
 using UnityEngine;
 using static Scene;
@@ -30,6 +31,7 @@ public static class CombatLevels
                 challenge.timeOfDay = Lighting.e_TimeOfDay.Daytime;
                 GameSettings.SetChallenge(challenge);
             }
+            if (level != "RandomMission") ChallengeConvoy(level[level.Length - 1] - '0');
         }
         else if (level == "Tutorial")
             Training(Battle());
@@ -215,7 +217,7 @@ public static class CombatLevels
         GameSettings.e_Difficulty easy = GameSettings.e_Difficulty.Easy;
         GameObject cargo = Ship("Cargo Ship", ShipInfo.RoleType.Transport, 0, 120, 5f, 200f, easy,
             new[] { "SS Anna", "SS Brenda", "SS Clyde", "SS Dover", "SS Elmira", "SS Falkirk" });
-        GameObject armed = Ship("Armed Merchant", ShipInfo.RoleType.Transport, 0, 130, 5f, 300f, GameSettings.e_Difficulty.Medium,
+        GameObject armed = Ship("Armed Merchant", ShipInfo.RoleType.Transport, 0, 130, 5f, 300f, easy,
             new[] { "SS Gorse", "SS Harwich", "SS Ilford" });
         ConvoyArmedShip gunner = armed.AddComponent<ConvoyArmedShip>();
         gunner.m_attackDistance = 1500f;
@@ -231,6 +233,71 @@ public static class CombatLevels
         GameObject destroyer = Escort(Ship("Destroyer", ShipInfo.RoleType.Escort, 1, 100, 10f, 500f, easy,
             new[] { "HMS Sabre", "HMS Tynedale", "HMS Ursa", "HMS Vanoc" }), shell);
         return new[] { cargo, armed, tanker, liner, corvette, destroyer };
+    }
+
+    // Each challenge's convoy, placed under "Convoy" as its scene held it (Convoy.GetExistingConvoy takes it over):
+    // transports in rows 600 apart and 1000 deep, escorts at the corners, as Convoy.Create lays a convoy out; ships
+    // with a harder first difficulty sail only from that difficulty on (Convoy.PurgeShipsByDifficulty).
+    static void ChallengeConvoy(int index)
+    {
+        GameObject convoy = Go("Convoy");
+        GameSettings.e_Difficulty easy = GameSettings.e_Difficulty.Easy, medium = GameSettings.e_Difficulty.Medium,
+            hard = GameSettings.e_Difficulty.Hard;
+        const int Cargo = 0, Armed = 1, Tanker = 2, Liner = 3, Corvette = 4, Destroyer = 5;
+        if (index == 1)
+        {
+            // A lightly escorted convoy crossing the sub's path: three transports and a corvette.
+            convoy.transform.position = new Vector3(-1500, 0, 1500);
+            convoy.transform.eulerAngles = new Vector3(0, 110, 0);
+            Placed(convoy, Cargo, 0, 0, easy);
+            Placed(convoy, Cargo, 600, 0, easy);
+            Placed(convoy, Tanker, 0, -1000, easy);
+            Placed(convoy, Armed, 600, -1000, medium);
+            Placed(convoy, Corvette, 1000, 400, easy);
+            Placed(convoy, Corvette, -400, -1400, hard);
+        }
+        else if (index == 2)
+        {
+            // A night convoy of big ships behind a screen of escorts.
+            convoy.transform.position = new Vector3(1800, 0, 1800);
+            convoy.transform.eulerAngles = new Vector3(0, 235, 0);
+            Placed(convoy, Tanker, 0, 0, easy);
+            Placed(convoy, Liner, 600, 0, easy);
+            Placed(convoy, Cargo, 0, -1000, easy);
+            Placed(convoy, Tanker, 600, -1000, medium);
+            Placed(convoy, Corvette, -400, 400, easy);
+            Placed(convoy, Corvette, 1000, -1400, easy);
+            Placed(convoy, Destroyer, 1000, 400, medium);
+            Placed(convoy, Destroyer, -400, -1400, hard);
+        }
+        else
+        {
+            // Destroyers that hunt the sub around a small convoy.
+            convoy.transform.position = new Vector3(-1600, 0, -1400);
+            convoy.transform.eulerAngles = new Vector3(0, 60, 0);
+            Placed(convoy, Cargo, 0, 0, easy);
+            Placed(convoy, Cargo, 600, 0, easy);
+            Placed(convoy, Armed, 0, -1000, medium);
+            Placed(convoy, Destroyer, -400, 400, easy);
+            Placed(convoy, Destroyer, 1000, -1400, easy);
+            Placed(convoy, Destroyer, 1000, 400, medium);
+            Placed(convoy, Destroyer, -400, -1400, hard);
+        }
+    }
+
+    // A ship of the ship database's type at `type`, at a place in the convoy, named, sailing from difficulty `from` on.
+    static void Placed(GameObject convoy, int type, float x, float z, GameSettings.e_Difficulty from)
+    {
+        GameObject ship = (GameObject)UnityEngine.Object.Instantiate(global::ShipDatabase.Instance.ShipPrefabs[type]);
+        ship.transform.parent = convoy.transform;
+        ship.transform.localPosition = new Vector3(x, 0, z);
+        ship.transform.localRotation = Quaternion.identity;
+        ship.transform.localScale = new Vector3(2, 2, 2);   // Convoy.m_shipScale
+        ShipInfo info = ship.GetComponent<ShipInfo>();
+        info.m_minDifficulty = from;
+        int same = 0;
+        foreach (ShipInfo other in convoy.GetComponentsInChildren<ShipInfo>()) if (other.Type == info.Type) same++;
+        info.Name = info.Names[(same - 1) % info.Names.Length];
     }
 
     static GameObject Ship(string type, ShipInfo.RoleType role, int level, int length, float speed, float health,

@@ -435,6 +435,12 @@ public class GameSettings : MonoBehaviour
 				Highscores.SaveLocalChallengeScore(time);
 
 				yield return StartCoroutine(GUIInfoBox.Instance.Display(results));
+
+				// As a patrol's end does: a score that makes this challenge's online board is offered, with the time.
+				int score = ScoreCard.GetTotalScore();
+				yield return StartCoroutine(Highscores.Instance.GetMinLeaderboardScore(Difficulty, m_gameType, GetGameIndex()));
+				if (score > Highscores.Instance.m_minHighScore)
+					yield return StartCoroutine(GameStats.Instance.AskSaveNetworkHighScore(score, time));
 			}
 
 			// the next game chooses these again

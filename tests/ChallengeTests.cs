@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -55,7 +56,7 @@ public class ChallengeTests
         float first = Highscores.GetChallengeBestTime(1, GameSettings.e_Difficulty.Easy);
         Assert.True(first > 0f);
 
-        string menu = Play.Run(null, "click OK", "wait 2", "click Challenges", "click Play", "show");
+        string menu = Play.Run(null, "click OK", "wait 2", "click No", "wait 2", "click Challenges", "click Play", "show");
         Assert.Equal("Wrapper", Application.loadedLevelName);
         Assert.Equal(1, GameSettings.GetProgress(GameSettings.e_GameType.Challenge, 1));
         Assert.Equal(0, GameSettings.GetProgress(GameSettings.e_GameType.Challenge, 2));
@@ -68,8 +69,26 @@ public class ChallengeTests
         string again = SinkConvoy();
         Assert.Contains("challenge 1 complete!", again);
         Assert.DoesNotContain("Unlocked", again);
-        Play.Run(null, "click OK", "wait 2");
+        Play.Run(null, "click OK", "wait 2", "click No", "wait 2");
         Assert.Equal(1, GameSettings.GetProgress(GameSettings.e_GameType.Challenge, 1));
+    }
+
+    // Each challenge level sails its own convoy; ships with a harder first difficulty join only from that one on.
+    [Fact]
+    public void EachChallengeSailsItsOwnConvoy()
+    {
+        List<string> convoys = new List<string>();
+        foreach (GameSettings.e_Difficulty difficulty in new[] { GameSettings.e_Difficulty.Easy, GameSettings.e_Difficulty.Hard })
+            for (int index = 1; index <= 3; index++)
+            {
+                Play.Reset();
+                GameSettings.Difficulty = difficulty;
+                Play.Run("Challenge0" + index, "wait 1");
+                convoys.Add(string.Join(",", Convoy.Instance.m_convoyShips.Select(s => s.Type)));
+            }
+        Assert.Equal(6, convoys.Distinct().Count());
+        for (int index = 0; index < 3; index++)
+            Assert.True(convoys[index].Split(',').Length < convoys[index + 3].Split(',').Length, convoys[index]);
     }
 
     [Fact]

@@ -61,6 +61,20 @@ public class ScoresTests : IDisposable
         ScoreCard.AddShip("1", "Troop Liner", 11000, ShipInfo.RoleType.Transport);
     }
 
+    // A won challenge offers its time to that challenge's online board, where it shows.
+    [Fact]
+    public void AWonChallengePostsItsTimeToItsBoard()
+    {
+        Play.Run("Wrapper", "click Challenges", "click Play", "click Easy", "wait 5");
+        foreach (ShipInfo ship in Convoy.Instance.m_convoyShips.ToList()) ship.ApplyDamage(10000);
+        GameSettings.SaveUserName("Ann");
+        string o = Play.Run(null, "wait 60", "click OK", "wait 1", "show", "click Yes", "wait 1", "click OK", "wait 2", "show");
+        Assert.Contains("Would you like to post your score", o);
+        Assert.Contains("Leader board: Challenge 1", o);
+        Assert.Contains(Row(0, "Name") + "Ann", o);
+        Assert.Contains(Row(0, "Score") + Clock.TimeToString(Highscores.GetChallengeBestTime(1, GameSettings.e_Difficulty.Easy), true), o);
+    }
+
     // The job: the online board from the title menu, in pages of ten; a patrol's stats and convoys posted; the
     // score posted under the saved name comes back in the list at its rank, highlighted.
     [Fact]
