@@ -193,9 +193,16 @@ public static class Program
         Console.WriteLine("no such slider: " + name);
     }
 
-    // A finger dragged across the screen over a third of a second.
+    // A finger dragged across the screen over a third of a second; over a scrollable list (its window, VisibleLength
+    // below its top, in GUI pixels) it drags the rows along.
     static void Swipe(Vector3 from, Vector3 to)
     {
+        foreach (tk2dUIScrollableArea area in Live<tk2dUIScrollableArea>())
+        {
+            float top = area.transform.position.y;
+            if (from.y <= top && from.y > top - VisibleLength && area.ContentLength > VisibleLength)
+                area.Value += (to.y - from.y) / (area.ContentLength - VisibleLength);
+        }
         Touch(from, TouchPhase.Began);
         Frame();
         for (int i = 1; i <= 10; i++)

@@ -628,8 +628,8 @@ public class Highscores : MonoBehaviour
 		{
 			yield return StartCoroutine(GetLeaderboardScores(difficulty, gameType, gameIndex, currentIdx, getCount));
 		
-			// check diff
-			if(m_difficulty != difficulty)
+			// stop when another board (difficulty, game type or index) was chosen meanwhile
+			if(m_difficulty != difficulty || m_gameType != gameType || m_gameIndex != gameIndex)
 			{
 				yield break;
 			}

@@ -61,6 +61,26 @@ public class ScoresTests : IDisposable
         ScoreCard.AddShip("1", "Troop Liner", 11000, ShipInfo.RoleType.Transport);
     }
 
+    // Next stops the paging of the board left behind; a swipe over the list scrolls rows past the tenth into view.
+    [Fact]
+    public void NextStopsTheOldBoardAndASwipeScrollsTheList()
+    {
+        for (int i = 13; i <= 400; i++)
+            server.Answer("addstats3.php", Query("key", Database.Md5Sum("dev" + i + Database.secretKey), "deviceid", "dev" + i,
+                "mode", "highscore", "playername", "Cap " + i, "gameid", (100 + i).ToString(), "difficulty", "0",
+                "gametype", "0", "gameindex", "0", "score", (i * 10000).ToString(), "time", "0"));
+        for (int i = 1; i <= 15; i++)
+            server.Answer("addstats3.php", Query("key", Database.Md5Sum("ch" + i + Database.secretKey), "deviceid", "ch" + i,
+                "mode", "highscore", "playername", "Racer " + i, "gameid", (1000 + i).ToString(), "difficulty", "0",
+                "gametype", "1", "gameindex", "1", "score", "5000", "time", (300 + i).ToString()));
+        string o = Play.Run("Wrapper", "wait 1", "click High Scores", "click Online High Scores", "wait 0.1", "click Next", "wait 5",
+            "swipe 512 300 512 700", "show");
+        Assert.Contains("Leader board: Challenge 1", o);
+        Assert.Contains(Row(14, "Name") + "Racer 15", o);
+        Assert.DoesNotContain(Row(4, "Name"), o);   // scrolled out of view
+        Assert.Equal("", Text("100/Name"));       // no patrol row written into the challenge's card
+    }
+
     // A won challenge offers its time to that challenge's online board, where it shows.
     [Fact]
     public void AWonChallengePostsItsTimeToItsBoard()
