@@ -523,7 +523,7 @@ public static class CombatLevels
     {
         // GUIMenu updates before GUI2D, so the Escape that opens the menu is not also read as the menu's Back.
         GameObject g = Go("GUI2D", null, typeof(GUIMenu), typeof(GUI2D), typeof(GUIShipInfo), typeof(GUIDebug));
-        MenuOn(g.GetComponent<GUIMenu>());
+        MenuLevels.MenuOn(g.GetComponent<GUIMenu>());
         Set(g.GetComponent<GUI2D>(), "m_damagePrefab", DamageIndicatorPrefab());
 
         GameObject hud = Go("HUD", gui.transform);
@@ -654,7 +654,7 @@ public static class CombatLevels
     {
         GameObject tutorial = Child(hud, "Tutorial", Vector3.zero, typeof(Tutorial));
         Part(tutorial, "Arrow", new Vector3(640, 400, -5));
-        MenuOn(Go("MenuTutorial", null, typeof(MenuTutorial)).GetComponent<MenuTutorial>());
+        MenuLevels.MenuOn(Go("MenuTutorial", null, typeof(MenuTutorial)).GetComponent<MenuTutorial>());
         // The training convoys start on the circle they sail around the sub, far enough off that none runs over it.
         Go("ConvoyStartPoint").transform.position = new Vector3(0, 0, 1500);
         GameObject line = Go("WaypointsPatrolLine");
@@ -736,13 +736,5 @@ public static class CombatLevels
         camera.fieldOfView = fov;
         camera.nearClipPlane = 0.5f;
         camera.farClipPlane = 6000f;
-    }
-
-    static void MenuOn(Menu menu)
-    {
-        Set(menu, "m_menuRootObj", Go(menu.name + "Root"));
-        Set(menu, "m_menuOffset", Vector2.zero);
-        Set(menu, "m_buttonWidth", 600);
-        Set(menu, "m_buttonHeight", 100);
     }
 }

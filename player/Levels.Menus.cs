@@ -62,8 +62,6 @@ public static class MenuLevels
     static void GameInfoOn(GameObject go)
     {
         GameInfo info = go.AddComponent<GameInfo>();
-        info.companyName = "Studio";
-        info.productName = "Crash Dive";
         info.bundleVersion = "1.2.0";
     }
 
@@ -192,7 +190,7 @@ public static class MenuLevels
     }
 
     // Menu's Inspector fields (a menu root at the GUI's origin, its offset and button size).
-    static void MenuOn(Menu menu)
+    public static void MenuOn(Menu menu)
     {
         Set(menu, "m_menuRootObj", Go(menu.name + "Root"));
         Set(menu, "m_menuOffset", Vector2.zero);

@@ -1,7 +1,6 @@
 // The start: builds the named level (as Unity's scenes did), runs frames of 1/30 s and obeys commands typed one a line.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -22,13 +21,10 @@ public static class Program
         return 0;
     }
 
-    // Registers the level builder and the save folder, loads the first level and runs its first frame.
+    // Registers the level builder, loads the first level and runs its first frame.
     public static void Start(string level)
     {
         EngineHost.LevelBuilder = BuildLevel;
-        EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
-            ?? System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
-        Directory.CreateDirectory(EngineHost.PersistentDataPath);
         Application.LoadLevel(level);
         Frame();
     }

@@ -12,8 +12,6 @@ public static class LoadingScreen
 		get
 		{
 			string level = Application.loadedLevelName;
-			if (level == null)
-				return false;
 			return level == "RandomMission" || level == "Tutorial" || level.StartsWith("Challenge");
 		}
 	}

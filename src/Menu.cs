@@ -36,11 +36,6 @@ public class Menu : MonoBehaviour {
 
 	// Use this for initialization
 	public void Start() {
-		if (m_menuRootObj == null) {
-			m_menuRootObj = new GameObject(name + "Root");
-			m_menuRootObj.transform.parent = transform;
-			m_menuRootObj.transform.localPosition = Vector3.zero;
-		}
 	}
 	
 	// Update is called once per frame

@@ -41,7 +41,7 @@ public class BattleTests : IDisposable
     }
 
     // The chart overlays build their meshes: the torpedo track, the target's track, the touch turn indicator and
-    // the periscope timer (issue 6).
+    // the periscope timer.
     [Fact]
     public void ChartOverlaysAndTimersBuildMeshes()
     {
@@ -82,7 +82,7 @@ public class BattleTests : IDisposable
         Assert.DoesNotContain(":60", output);
     }
 
-    // Crash dives past the safe depth implode the sub; after the player reads the box the mission ends as Sunk.
+    // Diving past the safe depth implodes the sub; after the player reads the box the mission ends as Sunk.
     [Fact]
     public void BelowCrushDepthTheSubImplodes()
     {

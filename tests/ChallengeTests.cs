@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the challenges, from the title menu.
+// The challenges, from the title menu.
 public class ChallengeTests
 {
     public ChallengeTests()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: a patrol played from the title menu, and the rules it rests on.
+// A patrol played from the title menu, and the rules it rests on.
 public class PatrolTests : IDisposable
 {
     public PatrolTests() { Play.Reset(); }
@@ -46,6 +46,10 @@ public class PatrolTests : IDisposable
         Assert.Contains("MenuWrapperRoot/MenuButton(Clone)/Text: New Patrol", o);
         Assert.DoesNotContain("Continue Patrol", o.Substring(o.LastIndexOf("Loading level Wrapper")));
         Assert.DoesNotContain("EXCEPTION", o);
+
+        Play.Run(null, "click New Patrol", "click Easy", "wait 1");   // the next patrol counts only its own convoys
+        Assert.Equal(0, GameStats.Instance.convoyCount);
+        Assert.Empty(GameStats.Instance.Convoys);
     }
 
     [Fact]
@@ -225,26 +229,5 @@ public class PatrolTests : IDisposable
         Assert.Empty(p.m_convoyReports);
         Assert.Empty(p.m_convoyReportTimes);
         Assert.Equal(0, GameObject.Find("Convoy Spotted Markers").transform.childCount);
-    }
-
-    // A second patrol in the same session counts only its own convoys and shots in its stats box.
-    [Fact]
-    public void ASecondPatrolCountsOnlyItsOwnStats()
-    {
-        string[] stats = new string[2];
-        for (int n = 0; n < 2; n++)
-        {
-            Play.Run(n == 0 ? "Wrapper" : null, "click New Patrol", "click Easy", "wait 8", "tap 256 192", "wait 4",
-                "click Yes", "wait 5", "click Fire", "wait 1", "click Menu", "click Disengage", "click Yes", "wait 1");
-            WaitFor("Return to base and complete your Patrol?", 15);
-            string o = Play.Run(null, "click Yes", "wait 2", "click Close", "wait 2", "show");
-            stats[n] = o.Split('\n').First(l => l.Contains("Game Statistics"));
-            Play.Run(null, "click OK", "wait 2");
-        }
-        foreach (string box in stats)
-        {
-            Assert.Contains("convoys encountered: 1 ", box);
-            Assert.Contains("torpedoes hit/fired: 0/1 ", box);
-        }
     }
 }

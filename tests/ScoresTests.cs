@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 14 / 9: high scores, game stats, saved data, the stand-in stats server.
+// High scores, game stats, saved data, the stand-in stats server.
 public class ScoresTests : IDisposable
 {
     readonly StatsServer server = new StatsServer(0, Database.secretKey);
@@ -95,7 +95,7 @@ public class ScoresTests : IDisposable
         Assert.Contains(Row(0, "Score") + Clock.TimeToString(Highscores.GetChallengeBestTime(1, GameSettings.e_Difficulty.Easy), true), o);
     }
 
-    // The job: the online board from the title menu, in pages of ten; a patrol's stats and convoys posted; the
+    // The online board from the title menu, in pages of ten; a patrol's stats and convoys posted; the
     // score posted under the saved name comes back in the list at its rank, highlighted.
     [Fact]
     public void PatrolScoreIsPostedAndShownAtItsRank()

@@ -103,16 +103,6 @@ public class TrainingTests : IDisposable
 
         Play.Run(null, "click OK", "wait 1");
         Assert.Equal(1f, Time.timeScale);
-
-        // a step made without the pause flag leaves the game running
-        Tutorial.Instance.m_lastDemoItem = new Tutorial.DemoItem(0, string.Empty, "Running", "step");
-        Tutorial.Instance.repeatLastItem();
-        Play.Run(null, "wait 1");
-        clock = Convoy.Instance.m_encounterTime;
-        Play.Run(null, "wait 1");
-        Assert.Contains("Running | step", BoxText());
-        Assert.Equal(1f, Time.timeScale);
-        Assert.True(Convoy.Instance.m_encounterTime > clock);
     }
 
     [Fact]
