@@ -191,7 +191,6 @@ public class tk2dUIMultiStateToggleButton : MonoBehaviour
 
     public int Index
     {
-        get { return index; }
         set
         {
             index = value;

@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         Logarithmic = 0,
         Linear = 1,
-        Custom = 2
     }
 
     public class AudioClip : Object
@@ -23,11 +22,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-        {
-            return Create(name, lengthSamples, channels, frequency, stream);
-        }
-
         public float length
         {
             get { return m_frequency > 0 ? (float)m_samples / m_frequency : 0f; }
@@ -40,22 +34,6 @@ namespace UnityEngine
         static float s_pauseStart, s_pausedTotal;
 
         public static float volume = 1f;
-
-        // As in Unity, pausing the listener pauses every source: their clock stops.
-        public static bool pause
-        {
-            get { return s_pause; }
-            set
-            {
-                if (value == s_pause)
-                    return;
-                if (value)
-                    s_pauseStart = Time.realtimeSinceStartup;
-                else
-                    s_pausedTotal += Time.realtimeSinceStartup - s_pauseStart;
-                s_pause = value;
-            }
-        }
 
         // Audio time: the unscaled frame clock (audio ignores Time.timeScale, as in Unity) less the time paused.
         internal static float Clock
@@ -73,10 +51,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public int priority = 128;
-        public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
         public float dopplerLevel = 1f;
@@ -86,12 +61,6 @@ namespace UnityEngine
         bool m_playing, m_paused;
         float m_position, m_since;   // playback position m_position at audio time m_since
         float m_oneShotEnd = float.MinValue;
-
-        void Awake()
-        {
-            if (playOnAwake && clip != null)
-                Play();
-        }
 
         float Position()
         {
@@ -108,22 +77,6 @@ namespace UnityEngine
                 m_position = Position();
                 m_since = AudioListener.Clock;
                 m_pitch = value;
-            }
-        }
-
-        public float time
-        {
-            get
-            {
-                float pos = Position();
-                if (clip != null && clip.length > 0f)
-                    pos = loop ? pos % clip.length : Mathf.Min(pos, clip.length);
-                return pos;
-            }
-            set
-            {
-                m_position = value;
-                m_since = AudioListener.Clock;
             }
         }
 
@@ -147,11 +100,6 @@ namespace UnityEngine
             m_since = AudioListener.Clock;
             m_playing = true;
             m_paused = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -12,9 +12,9 @@ namespace UnityEngine
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
+		public Vector3 extents { get { return m_Extents; } }
 		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
@@ -29,18 +29,6 @@ namespace UnityEngine
 		{
 			Encapsulate(bounds.center - bounds.extents);
 			Encapsulate(bounds.center + bounds.extents);
-		}
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
 
 		public bool Intersects(Bounds bounds)
@@ -57,21 +45,6 @@ namespace UnityEngine
 		}
 
 		public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
-
-		public bool IntersectRay(Ray ray)
-		{
-			float d;
-			return IntersectRay(ray, out d);
-		}
-
-		/// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tMin, tMax;
-			bool hit = Physics.RaySlab(ray.origin, ray.direction, min, max, out tMin, out tMax);
-			distance = hit ? Mathf.Max(tMin, 0f) : 0f;
-			return hit;
-		}
 
 		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }

@@ -9,38 +9,15 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float depth;
-		public int cullingMask = -1;
 		/// <summary>Normalized viewport rectangle.</summary>
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		float m_Aspect = -1f;
 
-		/// <summary>The first enabled camera of an active object tagged "MainCamera".</summary>
-		public static Camera main
-		{
-			get
-			{
-				foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
-				{
-					Camera c = o as Camera;
-					if (c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
-				}
-				return null;
-			}
-		}
-
 		public Rect pixelRect
 		{
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
-			set
-			{
-				float w = Screen.width, h = Screen.height;
-				rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
-			}
 		}
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 
 		/// <summary>Width over height of the pixel rect, unless set.</summary>
 		public float aspect
@@ -51,9 +28,7 @@ namespace UnityEngine
 				Rect p = pixelRect;
 				return p.height > 0f ? p.width / p.height : 1f;
 			}
-			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		// Half extents of the view at distance 1 (perspective) or in world units (orthographic).
 		float HalfHeight(float z) { return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }

@@ -173,9 +173,6 @@ namespace UnityEngine
 	public enum CollisionFlags
 	{
 		None = 0,
-		Sides = 1,
-		Above = 2,
-		Below = 4
 	}
 
 	/// <summary>Moves its transform as asked (no sliding against other colliders); overlaps still send trigger messages.</summary>
@@ -184,13 +181,8 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
 
 		Vector3 m_Velocity;
-		public Vector3 velocity { get { return m_Velocity; } }
-		public bool isGrounded { get { return false; } }
-		public CollisionFlags collisionFlags { get { return CollisionFlags.None; } }
 
 		public override Bounds bounds { get { return CapsuleCollider.CapsuleBounds(this, center, radius, height, 1); } }
 
@@ -200,12 +192,6 @@ namespace UnityEngine
 			float dt = Time.deltaTime;
 			m_Velocity = dt > 0f ? motion / dt : Vector3.zero;
 			return CollisionFlags.None;
-		}
-
-		public bool SimpleMove(Vector3 speed)
-		{
-			Move(speed * Time.deltaTime);
-			return false;
 		}
 	}
 }

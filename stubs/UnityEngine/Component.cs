@@ -16,46 +16,20 @@ namespace UnityEngine
         public string tag
         {
             get { return m_gameObject.tag; }
-            set { m_gameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
-
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
-        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
-        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type) { return m_gameObject.GetComponentsInChildren(type); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return m_gameObject.GetComponentInParent(type); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return m_gameObject.GetComponentsInParent<T>(); }
 
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -73,7 +47,5 @@ namespace UnityEngine
                 if ((object)b != null && !m_destroyed) EngineHost.RefreshBehaviour(b, false);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
     }
 }

@@ -18,10 +18,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum Wait { Frame, Time, EndOfFrame, Coroutine, WWW }

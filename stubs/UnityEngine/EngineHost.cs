@@ -590,19 +590,6 @@ namespace UnityEngine
             s_invokes.RemoveAll(e => e.done);
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string name)
-        {
-            foreach (InvokeEntry e in s_invokes)
-                if (ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) e.done = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (InvokeEntry e in s_invokes)
-                if (!e.done && ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) return true;
-            return false;
-        }
-
         // ================= messages by name =================
 
         static MethodInfo[] MethodsNamed(Type type, string name)

@@ -7,14 +7,7 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
     }
 
     public class GUIStyleState
@@ -48,7 +41,6 @@ namespace UnityEngine
         static List<string> s_drawing = new List<string>();
         static List<string> s_clicks = new List<string>();
         static GUISkin s_skin;
-        static GUISkin s_defaultSkin;
 
         // Texts of the last finished OnGUI pass: Label, Box, TextArea and Button captions in call order.
         public static List<string> Shown = new List<string>();
@@ -60,14 +52,6 @@ namespace UnityEngine
         // Setting null goes back to the built-in skin, as in Unity.
         public static GUISkin skin
         {
-            get
-            {
-                if (s_skin != null)
-                    return s_skin;
-                if (s_defaultSkin == null)
-                    s_defaultSkin = new GUISkin();
-                return s_defaultSkin;
-            }
             set { s_skin = value; }
         }
 
@@ -112,11 +96,6 @@ namespace UnityEngine
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
-        {
-            Record(text);
-        }
-
-        public static void Box(Rect position, string text)
         {
             Record(text);
         }

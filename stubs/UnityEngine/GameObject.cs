@@ -26,11 +26,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool register)
         {
             this.name = name;
@@ -49,8 +44,6 @@ namespace UnityEngine
             set { m_tag = value; }
         }
 
-        public bool CompareTag(string tag) { return m_tag == tag; }
-
         // ---- activity ----
 
         public bool activeSelf { get { return m_activeSelf; } }
@@ -63,13 +56,6 @@ namespace UnityEngine
                     if (!t.m_gameObject.m_activeSelf) return false;
                 return true;
             }
-        }
-
-        /// <summary>Unity 4's legacy flag.</summary>
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
         }
 
         public void SetActive(bool value)
@@ -128,28 +114,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(string type)
-        {
-            Type t = EngineHost.FindType(type);
-            return t == null ? null : GetComponent(t);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && c is T) list.Add((T)(object)c);
-            return list.ToArray();
-        }
-
         void CollectInChildren<T>(List<T> list, Type type, bool includeInactive, bool firstOnly)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -169,29 +133,6 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(list, type, false, true);
-            return list.Count > 0 ? list[0] : null;
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            List<T> list = new List<T>();
-            CollectInChildren(list, null, false, true);
-            return list.Count > 0 ? list[0] : default(T);
-        }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(list, type, includeInactive, false);
-            return list.ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -199,17 +140,6 @@ namespace UnityEngine
             List<T> list = new List<T>();
             CollectInChildren(list, null, includeInactive, false);
             return list.ToArray();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_transform; (object)t != null; t = t.m_parent)
-            {
-                if (!t.m_gameObject.activeInHierarchy) continue;
-                Component c = t.m_gameObject.GetComponent(type);
-                if ((object)c != null) return c;
-            }
-            return null;
         }
 
         public T GetComponentInParent<T>()
@@ -223,23 +153,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_transform; (object)t != null; t = t.m_parent)
-                if (t.m_gameObject.activeInHierarchy) list.AddRange(t.m_gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
         // ---- Unity 4 shortcuts ----
 
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         // ---- messages ----
 
@@ -254,20 +172,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            int n = 0;
-            for (Transform t = m_transform; (object)t != null; t = t.m_parent) n += t.m_gameObject.Deliver(methodName, value);
-            if (n == 0 && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -331,27 +235,6 @@ namespace UnityEngine
                 t = t.m_parent;
             }
             return !rooted || (object)t == null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            List<GameObject> objects = EngineHost.s_objects;
-            for (int i = 0; i < objects.Count; i++)
-            {
-                GameObject go = objects[i];
-                if (!go.m_destroyed && !go.m_isAsset && go.m_tag == tag && go.activeInHierarchy) return go;
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineHost.s_objects)
-                if (!go.m_destroyed && !go.m_isAsset && go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 }

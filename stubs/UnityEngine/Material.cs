@@ -64,18 +64,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         // An unset colour reads as white (the default tint of the usual shaders).
         public Color GetColor(string propertyName)
         {
@@ -93,34 +81,8 @@ namespace UnityEngine
 
         public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 
-        public Vector2 GetTextureOffset(string propertyName)
-        {
-            Vector2 v;
-            return m_offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-        }
-
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_offsets[propertyName] = offset; }
 
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Vector2 v;
-            return m_scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-        }
-
         public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
-
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return m_floats.TryGetValue(propertyName, out f) ? f : 0f;
-        }
-
-        public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
-
-        public bool HasProperty(string propertyName)
-        {
-            return m_colors.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName)
-                || m_floats.ContainsKey(propertyName) || m_offsets.ContainsKey(propertyName) || m_scales.ContainsKey(propertyName);
-        }
     }
 }

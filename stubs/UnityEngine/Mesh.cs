@@ -39,42 +39,14 @@ namespace UnityEngine
             set { m_vertices = (Vector3[])value.Clone(); }
         }
 
-        public Vector3[] normals
-        {
-            get { return (Vector3[])m_normals.Clone(); }
-            set { m_normals = (Vector3[])value.Clone(); }
-        }
-
         public Vector2[] uv
         {
             get { return (Vector2[])m_uv.Clone(); }
             set { m_uv = (Vector2[])value.Clone(); }
         }
 
-        public Vector2[] uv2
-        {
-            get { return (Vector2[])m_uv2.Clone(); }
-            set { m_uv2 = (Vector2[])value.Clone(); }
-        }
-
-        public Color[] colors
-        {
-            get { return (Color[])m_colors.Clone(); }
-            set { m_colors = (Color[])value.Clone(); }
-        }
-
         public Color32[] colors32
         {
-            get
-            {
-                Color32[] result = new Color32[m_colors.Length];
-                for (int i = 0; i < m_colors.Length; i++)
-                {
-                    Color c = m_colors[i];
-                    result[i] = new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-                }
-                return result;
-            }
             set
             {
                 m_colors = new Color[value.Length];
@@ -89,7 +61,6 @@ namespace UnityEngine
         // Setting the triangles recalculates the bounds, as in Unity.
         public int[] triangles
         {
-            get { return (int[])m_triangles.Clone(); }
             set
             {
                 m_triangles = (int[])value.Clone();
@@ -108,10 +79,6 @@ namespace UnityEngine
             bounds = new Bounds(Vector3.zero, Vector3.zero);
         }
 
-        public void MarkDynamic()
-        {
-        }
-
         public void RecalculateBounds()
         {
             if (m_vertices.Length == 0)
@@ -127,39 +94,11 @@ namespace UnityEngine
             }
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
-
-        // Per-vertex normals: the sum of the face normals around each vertex, normalized.
-        public void RecalculateNormals()
-        {
-            Vector3[] normals = new Vector3[m_vertices.Length];
-            for (int i = 0; i + 2 < m_triangles.Length; i += 3)
-            {
-                int a = m_triangles[i], b = m_triangles[i + 1], c = m_triangles[i + 2];
-                Vector3 n = Vector3.Cross(m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a]);
-                normals[a] += n;
-                normals[b] += n;
-                normals[c] += n;
-            }
-            for (int i = 0; i < normals.Length; i++)
-                normals[i] = normals[i].normalized;
-            m_normals = normals;
-        }
-
-        static byte ToByte(float f)
-        {
-            return (byte)Mathf.Clamp(Mathf.RoundToInt(f * 255f), 0, 255);
-        }
     }
 
     public class MeshFilter : Component
     {
         Mesh m_mesh;
-
-        public Mesh sharedMesh
-        {
-            get { return m_mesh; }
-            set { m_mesh = value; }
-        }
 
         // As in Unity: the first read gives this filter its own copy of the shared mesh (a new empty
         // mesh when none is set), later reads return that copy.
@@ -177,7 +116,6 @@ namespace UnityEngine
                 }
                 return m_mesh;
             }
-            set { m_mesh = value; }
         }
     }
 

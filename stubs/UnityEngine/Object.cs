@@ -24,8 +24,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_name; }
         internal virtual void SetName(string value) { m_name = value; }
 
-        public int GetInstanceID() { return m_id; }
-
         public override string ToString()
         {
             return m_destroyed ? "null" : name + " (" + GetType().FullName + ")";
@@ -63,9 +61,6 @@ namespace UnityEngine
             EngineHost.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -76,12 +71,6 @@ namespace UnityEngine
         }
 
         // ---- Find ----
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
-        }
 
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -103,7 +92,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 
         // ---- Instantiate ----

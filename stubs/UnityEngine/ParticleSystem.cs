@@ -35,14 +35,6 @@ namespace UnityEngine
             UpdateEmission();
         }
 
-        void Awake()
-        {
-            m_runs = new Run[0];
-            m_on = false;
-            m_playStart = Time.time;
-            UpdateEmission();
-        }
-
         public bool enableEmission
         {
             get { return m_enableEmission; }
@@ -86,33 +78,6 @@ namespace UnityEngine
                     count += Alive(new Run { start = m_onSince, end = Mathf.Min(now, EmissionEnd()), rate = m_emissionRate }, from, now);
                 return Mathf.CeilToInt(count - 0.0001f);
             }
-        }
-
-        public void Play()
-        {
-            if (!isPlaying && m_state != 2)
-                m_playStart = Time.time;
-            m_state = 1;
-            UpdateEmission();
-        }
-
-        public void Stop()
-        {
-            m_state = 0;
-            UpdateEmission();
-        }
-
-        public void Pause()
-        {
-            m_state = 2;
-            UpdateEmission();
-        }
-
-        public void Clear()
-        {
-            m_runs = new Run[0];
-            if (m_on)
-                m_onSince = Time.time;
         }
 
         public void Emit(int count)

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Collider collider;
 
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -56,8 +55,6 @@ namespace UnityEngine
 
 		int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
 
@@ -68,36 +65,21 @@ namespace UnityEngine
 				if (s_Names[i] != null && s_Names[i] == layerName) return i;
 			return -1;
 		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32) return "";
-			return s_Names[layer] ?? "";
-		}
 	}
 
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
-		public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
+		public static Vector3 gravity { get { return s_Gravity; } }
 
 		// ---- Raycasts ----
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, distance, DefaultRaycastLayers);
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{

@@ -11,33 +11,6 @@ namespace UnityEngine
 			m_Normal = Vector3.Normalize(inNormal);
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = Vector3.Normalize(inNormal);
-			m_Distance = d;
-		}
-		public Plane(Vector3 a, Vector3 b, Vector3 c)
-		{
-			m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-			m_Distance = -Vector3.Dot(m_Normal, a);
-		}
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = Vector3.Normalize(inNormal);
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		public float GetDistanceToPoint(Vector3 inPt) { return Vector3.Dot(m_Normal, inPt) + m_Distance; }
-		public bool GetSide(Vector3 inPt) { return Vector3.Dot(m_Normal, inPt) + m_Distance > 0f; }
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-		{
-			float d0 = GetDistanceToPoint(inPt0), d1 = GetDistanceToPoint(inPt1);
-			return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
-		}
 
 		/// <summary>As Unity: enter is the distance along the ray; true only when the plane lies ahead.</summary>
 		public bool Raycast(Ray ray, out float enter)
@@ -65,8 +38,8 @@ namespace UnityEngine
 			m_Direction = direction.normalized;
 		}
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+		public Vector3 origin { get { return m_Origin; } }
+		public Vector3 direction { get { return m_Direction; } }
 
 		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 

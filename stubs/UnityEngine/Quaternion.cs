@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public struct Quaternion
 	{
-		public const float kEpsilon = 1E-06f;
-
 		public float x;
 		public float y;
 		public float z;
@@ -15,35 +13,7 @@ namespace UnityEngine
 
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-				}
-				throw new IndexOutOfRangeException("Invalid Quaternion index!");
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
 		/// <summary>Degrees in 0..360, as Unity returns them (applied Z, then X, then Y).</summary>
 		public Vector3 eulerAngles
@@ -62,16 +32,6 @@ namespace UnityEngine
 			float half = angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalized(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(Math.Max(0.0, 1.0 - q.w * q.w));
-			if (s < 1E-06f) axis = Vector3.right;
-			else axis = new Vector3(q.x / s, q.y / s, q.z / s);
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -192,43 +152,6 @@ namespace UnityEngine
 			return Normalized(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Dot(a, b);
-			return (float)Math.Acos(Math.Min(Math.Abs(d), 1f)) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion from, Quaternion to, float t) { return SlerpUnclamped(from, to, Mathf.Clamp01(t)); }
-		static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float d = Dot(a, b);
-			if (d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
-			if (d > 0.9995f) return LerpRaw(a, b, t);
-			double theta = Math.Acos(d);
-			double sinTheta = Math.Sin(theta);
-			float wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-			float wb = (float)(Math.Sin(t * theta) / sinTheta);
-			return Normalized(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion Lerp(Quaternion from, Quaternion to, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(from, to) < 0f) to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
-			return LerpRaw(from, to, t);
-		}
-		static Quaternion LerpRaw(Quaternion a, Quaternion b, float t)
-		{
-			return Normalized(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f) return to;
-			return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(
@@ -249,9 +172,6 @@ namespace UnityEngine
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public override bool Equals(object other)
 		{

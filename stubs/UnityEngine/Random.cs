@@ -12,7 +12,6 @@ namespace UnityEngine
 		/// <summary>Setting the seed restarts the sequence.</summary>
 		public static int seed
 		{
-			get { return s_seed; }
 			set
 			{
 				s_seed = value;
@@ -54,33 +53,5 @@ namespace UnityEngine
 				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
 			}
 		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f);
-				float angle = Range(0f, Mathf.PI * 2f);
-				float r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
-		}
-
-		public static Quaternion rotation
-		{
-			get
-			{
-				float u1 = value, u2 = Range(0f, Mathf.PI * 2f), u3 = Range(0f, Mathf.PI * 2f);
-				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-			}
-		}
-
-		public static Quaternion rotationUniform { get { return rotation; } }
 	}
 }

@@ -12,12 +12,6 @@ namespace UnityEngine
             set { m_enabled = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return m_material; }
-            set { m_material = value; }
-        }
-
         // As in Unity: the first read makes this renderer its own copy of the shared material
         // (a blank one when none is set), later reads return that copy.
         public Material material

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object asset;
@@ -15,7 +13,5 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-
-        public static void UnloadUnusedAssets() { }
     }
 }

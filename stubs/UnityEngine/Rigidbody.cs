@@ -19,7 +19,6 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public bool isKinematic = false;
 		public float maxAngularVelocity = 7f;
-		public Vector3 centerOfMass = Vector3.zero;
 		/// <summary>Diagonal inertia in the body's local axes.</summary>
 		public Vector3 inertiaTensor = Vector3.one;
 
@@ -34,12 +33,7 @@ namespace UnityEngine
 		Vector3 m_MovePosition;
 		Quaternion m_MoveRotation;
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			switch (mode)
@@ -51,10 +45,8 @@ namespace UnityEngine
 			}
 		}
 		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
 
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddTorque(Vector3 torque, ForceMode mode)
 		{
 			switch (mode)
@@ -65,11 +57,6 @@ namespace UnityEngine
 				case ForceMode.VelocityChange: m_AngularVelocityChange += torque; break;
 			}
 		}
-		public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque), ForceMode.Force); }
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-
-		public void MovePosition(Vector3 position) { m_MovePosition = position; m_HasMovePosition = true; }
-		public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; m_HasMoveRotation = true; }
 
 		/// <summary>World torque to world angular acceleration through the local diagonal inertia.</summary>
 		Vector3 ApplyInverseInertia(Vector3 torque)

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier { get { return "player-device"; } }
         public static string deviceModel { get { return "PC"; } }
-        public static string deviceName { get { return "player"; } }
-        public static string operatingSystem { get { return "Linux"; } }
         public static string graphicsDeviceVendor { get { return "None"; } }
         public static string graphicsDeviceName { get { return "Null Device"; } }
         public static string graphicsDeviceVersion { get { return "NULL 1.0"; } }

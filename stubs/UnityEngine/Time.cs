@@ -17,10 +17,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
 
         public static float time { get { return (float)s_time; } }
-        public static float unscaledTime { get { return (float)s_unscaledTime; } }
-        public static float fixedTime { get { return (float)s_time; } }
         public static float deltaTime { get { return s_inFixedUpdate ? fixedDeltaTime : s_deltaTime; } }
-        public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
         public static float smoothDeltaTime { get { return s_smoothDeltaTime; } }
         public static float realtimeSinceStartup { get { return (float)s_realtime; } }
         public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoadTime); } }

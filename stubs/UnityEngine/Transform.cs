@@ -28,8 +28,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if ((object)newParent == null || newParent.m_destroyed) newParent = null;
@@ -85,18 +83,6 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string name) { return Find(name); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_children.ToArray()) c.parent = null;
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; (object)t != null; t = t.m_parent)
-                if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
 
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
@@ -160,13 +146,11 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         public Matrix4x4 localToWorldMatrix
@@ -188,8 +172,6 @@ namespace UnityEngine
             return (object)m_parent == null ? v : m_parent.TransformPoint(v);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = (object)m_parent == null ? p : m_parent.InverseTransformPoint(p);
@@ -197,12 +179,8 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
         // ---- motion ----
 
@@ -215,15 +193,6 @@ namespace UnityEngine
         }
 
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if ((object)relativeTo != null) position += relativeTo.TransformDirection(translation);
-            else position += translation;
-        }
-
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {
@@ -233,7 +202,6 @@ namespace UnityEngine
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
 
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
@@ -244,15 +212,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)

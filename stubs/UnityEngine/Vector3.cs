@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
 		public float this[int index]
 		{
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
@@ -46,9 +44,7 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
 		public static Vector3 Normalize(Vector3 value)
 		{
@@ -56,7 +52,6 @@ namespace UnityEngine
 			if (m > kEpsilon) return value / m;
 			return zero;
 		}
-		public static float Magnitude(Vector3 a) { return a.magnitude; }
 		public static float SqrMagnitude(Vector3 a) { return a.sqrMagnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b)
@@ -73,69 +68,7 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			return new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t);
 		}
-		public static Vector3 Slerp(Vector3 from, Vector3 to, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float fromMag = from.magnitude, toMag = to.magnitude;
-			Vector3 a = Normalize(from), b = Normalize(to);
-			float angle = Mathf.Acos(Mathf.Clamp(Dot(a, b), -1f, 1f));
-			Vector3 dir;
-			if (angle < 1E-05f) dir = Normalize(Lerp(a, b, t));
-			else
-			{
-				Vector3 axis = Cross(a, b);
-				if (axis.sqrMagnitude < 1E-10f) axis = Mathf.Abs(a.x) < 0.9f ? Cross(a, right) : Cross(a, up);
-				dir = Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * a;
-			}
-			return dir * (fromMag + (toMag - fromMag) * t);
-		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			if (m <= maxDistanceDelta || m == 0f) return target;
-			return current + d / m * maxDistanceDelta;
-		}
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float curMag = current.magnitude, tarMag = target.magnitude;
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float newMag = Mathf.MoveTowards(curMag, tarMag, maxMagnitudeDelta);
-			if (angle < 1E-05f || curMag < kEpsilon || tarMag < kEpsilon) return Normalize(MoveTowards(current, target, maxMagnitudeDelta)) * newMag;
-			float step = Mathf.Min(angle, maxRadiansDelta);
-			Vector3 axis = Cross(current, target);
-			if (axis.sqrMagnitude < 1E-10f) axis = Mathf.Abs(current.x / curMag) < 0.9f ? Cross(current, right) : Cross(current, up);
-			return (Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis) * (current / curMag)) * newMag;
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			float vx = currentVelocity.x, vy = currentVelocity.y, vz = currentVelocity.z;
-			Vector3 r = new Vector3(
-				Mathf.SmoothDamp(current.x, target.x, ref vx, smoothTime, maxSpeed, deltaTime),
-				Mathf.SmoothDamp(current.y, target.y, ref vy, smoothTime, maxSpeed, deltaTime),
-				Mathf.SmoothDamp(current.z, target.z, ref vz, smoothTime, maxSpeed, deltaTime));
-			currentVelocity = new Vector3(vx, vy, vz);
-			return r;
-		}
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float num = Dot(onNormal, onNormal);
-			if (num < float.Epsilon) return zero;
-			return onNormal * Dot(vector, onNormal) / num;
-		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) { return vector - Project(vector, planeNormal); }
-		public static Vector3 Exclude(Vector3 excludeThis, Vector3 fromThat) { return fromThat - Project(fromThat, excludeThis); }
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return -2f * Dot(inNormal, inDirection) * inNormal + inDirection; }
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-			return vector;
-		}
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
 

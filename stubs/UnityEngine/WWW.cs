@@ -59,11 +59,6 @@ namespace UnityEngine
             m_thread.Start();
         }
 
-        public string url
-        {
-            get { return m_url; }
-        }
-
         // The first look waits for the reply (game time does not follow the wall clock, so a run repeats).
         public bool isDone
         {
@@ -75,11 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public float progress
-        {
-            get { return m_isDone ? 1f : 0f; }
-        }
-
         // Null on success; the reason on failure (a reply outside 2xx counts as failure: "404 Not Found").
         public string error
         {
@@ -89,11 +79,6 @@ namespace UnityEngine
         public string text
         {
             get { return m_isDone ? m_text : ""; }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_isDone ? m_bytes : new byte[0]; }
         }
 
         public void Dispose()
@@ -188,26 +173,6 @@ namespace UnityEngine
                     sb.Append('%').Append(b.ToString("x2"));
             }
             return sb.ToString();
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            List<byte> bytes = new List<byte>();
-            for (int i = 0; i < s.Length; i++)
-            {
-                char c = s[i];
-                int value;
-                if (c == '+')
-                    bytes.Add((byte)' ');
-                else if (c == '%' && i + 2 < s.Length && int.TryParse(s.Substring(i + 1, 2), System.Globalization.NumberStyles.HexNumber, null, out value))
-                {
-                    bytes.Add((byte)value);
-                    i += 2;
-                }
-                else
-                    bytes.AddRange(Encoding.UTF8.GetBytes(c.ToString()));
-            }
-            return Encoding.UTF8.GetString(bytes.ToArray());
         }
     }
 }
