@@ -12,19 +12,17 @@ namespace UnityEngine
 		/// <summary>Normalized viewport rectangle.</summary>
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
-		float m_Aspect = -1f;
 
 		public Rect pixelRect
 		{
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
 		}
 
-		/// <summary>Width over height of the pixel rect, unless set.</summary>
+		/// <summary>Width over height of the pixel rect.</summary>
 		public float aspect
 		{
 			get
 			{
-				if (m_Aspect > 0f) return m_Aspect;
 				Rect p = pixelRect;
 				return p.height > 0f ? p.width / p.height : 1f;
 			}

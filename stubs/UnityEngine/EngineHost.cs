@@ -31,7 +31,6 @@ namespace UnityEngine
                         ?? Path.Combine(Directory.GetCurrentDirectory(), "savedata");
                 return s_persistentDataPath;
             }
-            set { s_persistentDataPath = value; }
         }
 
         internal static readonly List<GameObject> s_objects = new List<GameObject>();

@@ -40,7 +40,6 @@ namespace UnityEngine
     {
         static List<string> s_drawing = new List<string>();
         static List<string> s_clicks = new List<string>();
-        static GUISkin s_skin;
 
         // Texts of the last finished OnGUI pass: Label, Box, TextArea and Button captions in call order.
         public static List<string> Shown = new List<string>();
@@ -49,10 +48,10 @@ namespace UnityEngine
         public static Color contentColor = Color.white;
         public static int depth;
 
-        // Setting null goes back to the built-in skin, as in Unity.
+        // Kept only: nothing is drawn here.
         public static GUISkin skin
         {
-            set { s_skin = value; }
+            set { }
         }
 
         // Host hooks: the engine loop wraps every OnGUI pass in these.
@@ -61,7 +60,6 @@ namespace UnityEngine
             s_drawing = new List<string>();
             color = contentColor = Color.white;
             depth = 0;
-            s_skin = null;
         }
 
         public static void EndFrame()
