@@ -15,7 +15,6 @@ public static class Play
         Console.SetOut(output);
         try
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
             if (level != null) Program.Start(level);
             foreach (string command in commands) Program.Execute(command);
         }
@@ -23,9 +22,10 @@ public static class Play
         return output.ToString();
     }
 
-    // A fresh engine, random numbers as at a fresh start, and an empty save folder.
+    // A fresh engine, random numbers as at a fresh start, and an empty save folder (set before anything saves).
     public static void Reset()
     {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         EngineHost.Reset();
         UnityEngine.Random.seed = 0;
         if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);

@@ -20,10 +20,15 @@ public class ScoresTests : IDisposable
         string target = "127.0.0.1:" + server.Port;
         WWW.HostMap["stats.example"] = target;
         WWW.HostMap["ralvalia.example"] = target;
-        for (int i = 1; i <= 12; i++)
-            server.Answer("addstats3.php", Query("key", Database.Md5Sum("dev" + i + Database.secretKey), "deviceid", "dev" + i,
-                "mode", "highscore", "playername", "Cap " + i, "gameid", (100 + i).ToString(), "difficulty", "0",
-                "gametype", "0", "gameindex", "0", "score", (i * 10000).ToString(), "time", "0"));
+        for (int i = 1; i <= 12; i++) PatrolScore(i);
+    }
+
+    // Easy patrol score i of another player ("Cap i", i * 10,000 t), as that player's game posted it.
+    void PatrolScore(int i)
+    {
+        server.Answer("addstats3.php", Query("key", Database.Md5Sum("dev" + i + Database.secretKey), "deviceid", "dev" + i,
+            "mode", "highscore", "playername", "Cap " + i, "gameid", (100 + i).ToString(), "difficulty", "0",
+            "gametype", "0", "gameindex", "0", "score", (i * 10000).ToString(), "time", "0"));
     }
 
     public void Dispose()
@@ -65,10 +70,7 @@ public class ScoresTests : IDisposable
     [Fact]
     public void NextStopsTheOldBoardAndASwipeScrollsTheList()
     {
-        for (int i = 13; i <= 400; i++)
-            server.Answer("addstats3.php", Query("key", Database.Md5Sum("dev" + i + Database.secretKey), "deviceid", "dev" + i,
-                "mode", "highscore", "playername", "Cap " + i, "gameid", (100 + i).ToString(), "difficulty", "0",
-                "gametype", "0", "gameindex", "0", "score", (i * 10000).ToString(), "time", "0"));
+        for (int i = 13; i <= 400; i++) PatrolScore(i);
         for (int i = 1; i <= 15; i++)
             server.Answer("addstats3.php", Query("key", Database.Md5Sum("ch" + i + Database.secretKey), "deviceid", "ch" + i,
                 "mode", "highscore", "playername", "Racer " + i, "gameid", (1000 + i).ToString(), "difficulty", "0",

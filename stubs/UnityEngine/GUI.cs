@@ -48,7 +48,7 @@ namespace UnityEngine
         public static Color contentColor = Color.white;
         public static int depth;
 
-        // Kept only: nothing is drawn here.
+        // GUIMain sets it; nothing is drawn here, so it is not kept.
         public static GUISkin skin
         {
             set { }
