@@ -139,6 +139,15 @@ public static class Program
             Frame();
             return;
         }
+        if (name == "Fire1")
+        {
+            // The input settings' fire button (a key or mouse button under Unity).
+            Input.SetButton(name, true);
+            Frames(Mathf.Max(seconds, FrameTime));
+            Input.SetButton(name, false);
+            Frame();
+            return;
+        }
         Console.WriteLine("no such button: " + name);
     }
 

@@ -26,8 +26,6 @@ public class AttachToWaterSurface : MonoBehaviour {
 				Vector3 vertPosWorld = transform.TransformPoint(m_verts[k]);
 				vertPosWorld.y = OceanSelector.GetWaterHeight(vertPosWorld) + m_offset;
 				m_verts[k] = transform.InverseTransformPoint(vertPosWorld);
-				// Adds the object's world height back after the inverse transform.
-				m_verts[k].y += transform.position.y;
 			}
 
 			m_mesh.vertices = m_verts;

@@ -45,7 +45,7 @@ public class ChartBracket : MonoBehaviour {
 	}
 	
 	void SetSize(float w, float l) {
-		SetSize(0, w, l);
+		SetSize(-1, w, l);
 	}
 	
 	void SetBracketSize(float size) {

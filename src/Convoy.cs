@@ -197,7 +197,9 @@ public class Convoy : MonoBehaviour {
 			Create(shipCounts);
 			GameStats.AddConvoy();
 			foreach(ShipInfo convoyShip in m_convoyShips) {
-				GameStats.AddShipEncountered(convoyShip);
+				// Ships that PurgeShipsByDifficulty removes next are not met.
+				if(convoyShip.m_minDifficulty <= GameSettings.Difficulty)
+					GameStats.AddShipEncountered(convoyShip);
 			}
 		}
 	}

@@ -91,7 +91,7 @@ public class ConvoyArmedShip : MonoBehaviour {
 			homingShells *= 2;
 		}
 
-		if(m_shellsFiredSinceAttackStart <= homingShells) {
+		if(homingShells > 0 && m_shellsFiredSinceAttackStart <= homingShells) {
 			float attackFactor = distance / m_attackDistance;
 			attackFactor = Mathf.Clamp01(attackFactor);
 			// Error falls linearly to zero over the homing shells; with 4 homing shells the second

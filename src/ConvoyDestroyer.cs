@@ -864,7 +864,7 @@ public class ConvoyDestroyer : MonoBehaviour
                     // m_homeInError*(1-N/homeInShells): with 4 shells and error 40, shot 0 is 40,
                     // shot 2 is 20 and shot 4 is 0. The distance factor scales it down further
                     // when close.
-                    if (m_shellsFiredSinceAttackStart <= homeInShells)
+                    if (homeInShells > 0 && m_shellsFiredSinceAttackStart <= homeInShells)
                     {
                         // Determine the maxDevation, which is linearly related to the distance to the target
                         float targetDist = GetEstimatedTargetDistance();

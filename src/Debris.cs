@@ -17,7 +17,7 @@ public class Debris : MonoBehaviour {
 			dpos.x += transform.position.x;
 			dpos.z += transform.position.z;
 			Vector3 drot = new Vector3(0, UnityEngine.Random.Range(0,360),0);
-			int rnd = UnityEngine.Random.Range(1,m_debrisMeshes.Length);
+			int rnd = UnityEngine.Random.Range(0,m_debrisMeshes.Length);
 			Transform trans = PoolMgr.Pool.Spawn(m_debrisMeshes[rnd].transform, dpos, Quaternion.Euler(drot));
 			m_debrisPieces.Add(trans);
 		}

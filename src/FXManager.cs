@@ -39,8 +39,8 @@ public class FXManager : MonoBehaviour
     // Static reference to instance
     private static FXManager instance;
 
-    // Use this for initialization
-    void Start()
+    // Use this for initialization; Awake, so effects can be added before any Start runs
+    void Awake()
     {
         m_managedFX = new List<Transform>();
 
@@ -125,8 +125,8 @@ public class FXManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only effects spawned through this manager are despawned; anything else, or a null/destroyed
-    /// transform, is ignored.
+    /// Only effects spawned through this manager are despawned; anything else is ignored, and a
+    /// null/destroyed transform only leaves the list.
     /// </summary>
     public void RemoveFX(Transform removeFX)
     {
@@ -141,6 +141,11 @@ public class FXManager : MonoBehaviour
             // that may later be destroyed.
             removeFX.parent = transform;
             PoolMgr.Pool.Despawn(removeFX);
+            m_managedFX.Remove(removeFX);
+        }
+        else
+        {
+            // An effect destroyed elsewhere only leaves the list.
             m_managedFX.Remove(removeFX);
         }
     }
@@ -168,7 +173,7 @@ public class FXManager : MonoBehaviour
         foreach (Transform obj in m_managedFX)
         {
             // Effects destroyed elsewhere compare equal to null; they are collected so RemoveFX
-            // can drop them, though it returns early for null.
+            // can drop them.
             if (!obj)
             {
                 destroyObjs.Add(obj);

@@ -17,7 +17,7 @@ public class FollowObject : MonoBehaviour {
     void Start () {
         myPos = transform.position;
         // Axes not followed keep the values captured here at start.
-        myRot = transform.localEulerAngles;
+        myRot = transform.eulerAngles;
 	}
 
     void Update() {
@@ -48,8 +48,6 @@ public class FollowObject : MonoBehaviour {
             myRot.z = followTransform.rotation.eulerAngles.z;
 
         transform.position = myPos;
-        // myRot mixes local start angles with the target's world angles and is applied as world
-        // rotation.
         transform.rotation = Quaternion.Euler(myRot);
     }
 }

@@ -469,8 +469,7 @@ public class GUI2D : MonoBehaviour
             m_torpedoLED.SetLED(LEDController.LEDColor.Red, LEDController.LEDState.On);
         }
 
-        // Order matters here. Destruction and empty or low ammo override the enabled check, so
-        // with 10 shells or fewer the held fire button is not polled in this branch.
+        // Order matters here. Destruction and empty or low ammo override the enabled check for the LED.
         if (SubDamage.Instance.GetDamageState(SubDamage.e_Location.deckGun) == SubDamage.e_DamageState.destroyed)
         {
             m_deckGunLED.SetLED(LEDController.LEDColor.Red, LEDController.LEDState.Flashing);
@@ -493,17 +492,17 @@ public class GUI2D : MonoBehaviour
             {
                 m_deckGunLED.SetLED(LEDController.LEDColor.Red, LEDController.LEDState.On);
             }
-
-            // Holding the deck gun button fires through this poll every frame. The rate is left to
-            // FireDeckGun.
-            if (m_deckGunFireButton.IsPressed)
-            {
-                SubWeapons.Instance.FireDeckGun();
-            }
         }
         else
         {
             m_deckGunLED.SetLED(LEDController.LEDColor.Red, LEDController.LEDState.Off);
+        }
+
+        // Holding the deck gun button fires through this poll every frame, low ammo included. The
+        // rate and the enabled check are left to FireDeckGun.
+        if (m_deckGunFireButton.IsPressed)
+        {
+            SubWeapons.Instance.FireDeckGun();
         }
 
         if (SubWeapons.Instance.m_decoyCount == 0)

@@ -12,6 +12,7 @@ public class GUIInfoBox : GUIItem
 	public bool m_OK;
 	Transform m_OKButton;
 	tk2dSlicedSprite m_BGNoButton;
+	float m_startX;
 
 	public static Vector2 m_defaultSize = new Vector2(1000, 400);
 
@@ -42,6 +43,7 @@ public class GUIInfoBox : GUIItem
 		// anchors.
 		m_anchorBottom.Add (m_OKButton);
 		m_BGNoButton = transform.FindChild ("BGNoButton").GetComponent<tk2dSlicedSprite>();
+		m_startX = transform.position.x;
 
 		base.Awake();
 	}
@@ -74,9 +76,9 @@ public class GUIInfoBox : GUIItem
 		m_BGNoButton.gameObject.SetActive(!showOKButton);
 		m_BG.gameObject.SetActive(showOKButton);
 
-		// The offset adds to the current position, so repeated calls on the same box keep shifting
-		// it.
-		transform.position = new Vector3(transform.position.x + xOffset, transform.position.y, transform.position.z);
+		// The offset is taken from the box's starting place, so repeated calls on the same box do not
+		// add up.
+		transform.position = new Vector3(m_startX + xOffset, transform.position.y, transform.position.z);
 
 		if (spriteName != null)
 		{

@@ -303,8 +303,7 @@ public class GUIItem : MonoBehaviour
 
 		// else, add a new top and save the current y position
 		m_anchorTop.Add(obj);
-		// Stores world Y while SetVSize treats stored values as local Y.
-		m_anchorTopStartYPos.Add(obj.position.y);
+		m_anchorTopStartYPos.Add(obj.localPosition.y);
 	}
 
 	internal void AnchorBottom(Transform obj)
@@ -317,7 +316,7 @@ public class GUIItem : MonoBehaviour
 		
 		// else, add a new bottom and save the current y position
 		m_anchorBottom.Add(obj);
-		m_anchorBottomStartYPos.Add(obj.position.y);
+		m_anchorBottomStartYPos.Add(obj.localPosition.y);
 
 	}
 

@@ -206,13 +206,13 @@ public class GUIPatrol : MonoBehaviour {
   }
 
   /// <summary>
-  /// Picks a random child index used by neither a convoy report nor a resupply point. Both lists
-  /// are cleared when they reach childCount - 1 entries so at least one free index remains and the
-  /// recursion can end.
+  /// Picks a random child index used by neither a convoy report nor a resupply point. The reports
+  /// are cleared when both lists together reach childCount - 1 entries, and the resupply points
+  /// when they alone do, so at least one free index remains and the recursion can end.
   /// </summary>
   public int GetUnusedPointIndex() {
       
-    if (Patrol.Instance.m_convoyReports.Count >= Instance.m_resupplyPointParent.childCount - 1) {
+    if (Patrol.Instance.m_convoyReports.Count + Patrol.Instance.m_resupplyPoints.Count >= Instance.m_resupplyPointParent.childCount - 1) {
       Patrol.Instance.m_convoyReports.Clear();
       Patrol.Instance.m_convoyReportTimes.Clear();
     }

@@ -426,6 +426,7 @@ public class GameStats : MonoBehaviour
   /// </summary>
   IEnumerator PostGame()
   {
+    m_gameID = 0;
     bool connected = true;
     // Exits quietly when offline, so no results are posted.
     yield return StartCoroutine(Database.Instance.CheckNetworkConnection());

@@ -133,7 +133,9 @@ public class Highscores : MonoBehaviour
 		// find the data rows
 		if(m_dataRowObjs == null)
 		{
-			Instance.GetDataRows();
+			// Set here, as the copy made from the prefab is not yet the instance while it wakes.
+			instance = this;
+			GetDataRows();
 		}
 
 		m_inited = true;

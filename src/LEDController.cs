@@ -36,6 +36,11 @@ public class LEDController : MonoBehaviour {
 	void Start () {
 		SetState(m_State);
 		SetColor(m_color);
+		// The Inspector's state and color are no change to SetLED, so their sprite is set here.
+		if(m_State != LEDState.Flashing)
+		{
+			SetSprite();
+		}
 
 		// A flash time of 0 from the Inspector falls back to half a second.
 		if(m_flashTime == 0)

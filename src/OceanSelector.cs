@@ -38,10 +38,11 @@ public class OceanSelector : MonoBehaviour {
 
 	//==================================================
 	void Start () {
-		// m_waterMesh is assigned only in the low-quality branch, and height lookup depends on it.
 		if( GameSettings.Instance.m_HDWater ){
 			transform.FindChild("Water_Low").gameObject.SetActive( false );
 			m_waterObj = transform.FindChild("Water_High").gameObject;
+			// Height lookup still reads the low-detail water's mesh.
+			m_waterMesh = transform.FindChild("Water_Low").GetComponent<WaterMesh>();
 		}
 		else{
 			transform.FindChild("Water_High").gameObject.SetActive( false );

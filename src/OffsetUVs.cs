@@ -29,8 +29,8 @@ public class OffsetUVs : MonoBehaviour {
 	void Update () {
 		Vector2 posOffset = m_offsetSpeed * Time.deltaTime;
 		
-		// The centre moves by -posOffset while the UVs move by +posOffset.
-		m_rotCenter -= posOffset;
+		// The centre moves with the UVs, by +posOffset.
+		m_rotCenter += posOffset;
 
 		float degreeRotation = 0;
 		if( m_rotateSpeed != 0 ){

@@ -25,7 +25,8 @@ public class Patrol : MonoBehaviour
 	
 	public const int m_patrolVersion = 3;
 	public const int m_gameSpeed = 600;
-	public float m_moveSpeed = 18.0f;
+	public float m_baseMoveSpeed = 18.0f;
+	public float m_moveSpeed;
 	public const float m_maxFuelCapacity = 113.0f;
 	public const float m_refuelAmount = 0.25f;
 	public Vector2 m_encounterTimeMinMax = new Vector2(48.0f, 120.0f);
@@ -130,7 +131,7 @@ public class Patrol : MonoBehaviour
 		m_convoyReportTimes = new List<int>();
 		m_startTime = System.DateTime.Now.ToString();
 		
-		m_moveSpeed *= 1.5f;
+		m_moveSpeed = m_baseMoveSpeed * 1.5f;
 		SetNextEncounterTime();
 	}
 	
@@ -149,6 +150,7 @@ public class Patrol : MonoBehaviour
 	/////////////////////////////////////////////////////////////////////
 	public bool Save()
 	{
+		bool saved = true;
 		if(m_endState == PatrolEndState.Sunk)
 			return false;
 		
@@ -208,6 +210,7 @@ public class Patrol : MonoBehaviour
 		catch(System.Exception exc)
 		{
 			Debug.LogError("Patrol.Save error: " + exc.ToString());
+			saved = false;
 		}
 		
 		GameStats.Instance.Save();
@@ -215,7 +218,7 @@ public class Patrol : MonoBehaviour
 		if(LoadingScreen.CombatLevelLoaded && SubDamage.Instance.m_subDestroyed)
 			DeleteSave();
 		
-		return true;
+		return saved;
 	}
 	/////////////////////////////////////////////////////////////////////
 	public static bool CheckSavedPatrolVersion()
@@ -372,6 +375,6 @@ public class Patrol : MonoBehaviour
 	
 	public static float GetFuelRange()
 	{
-		return Instance.m_fuel * Patrol.m_fuelBurnRateMoving * Instance.m_moveSpeed;
+		return Instance.m_fuel / Patrol.m_fuelBurnRateMoving * Instance.m_moveSpeed;
 	}
 }

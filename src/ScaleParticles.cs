@@ -94,7 +94,7 @@ public class ScaleParticles : MonoBehaviour {
         float scale = 1f;
 
         // calculate the scale value based on the values dependencies, like how fast the ship is going.
-        if ( m_scaleBySpeed ) {
+        if ( m_scaleBySpeed && shipInfo ) {
             // At half the maximum speed, emission rate, speed and size are halved; speeds above
             // the maximum scale past 1.
             scale = shipInfo.Speed / m_maxSpeed;
@@ -104,9 +104,9 @@ public class ScaleParticles : MonoBehaviour {
 
         // If scaling by time and the timer has stopped, then emission is false. Also, scale is set to 0, and all the particles die.
         if ( m_scaleByTime ) {
-            // When the timer runs out the scale keeps its last value; only emission stops.
             if ( m_scaleTimer <= 0f ) {
                 emit = false;
+                scale = 0f;
             } else {
                 scale = m_scaleTimer / m_maxTime;
             }

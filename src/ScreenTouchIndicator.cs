@@ -86,8 +86,8 @@ public class ScreenTouchIndicator : MonoBehaviour {
     }
 
     // Set the ring position/alpha
-    private void SetRing( float ringValue ) {
-        var scale = Mathf.Lerp( m_pingScaleRange.x, m_pingScaleRange.y, ringValue );
+    private void SetRing( float ringValue, Vector2 scaleRange ) {
+        var scale = Mathf.Lerp( scaleRange.x, scaleRange.y, ringValue );
         m_ring.transform.localScale = new Vector3( scale, scale, scale );
 
         // The ring fades as it grows: fully clear at the end of each pulse.
@@ -100,10 +100,6 @@ public class ScreenTouchIndicator : MonoBehaviour {
         // Real time is used so the marker still animates when the game's time scale is zero.
         var delta = Time.realtimeSinceStartup - m_lastFrameTime;
         m_lastFrameTime = Time.realtimeSinceStartup;
-
-        // Time is also added inside the on and fading branches, so the ring advances at twice the
-        // real rate.
-        m_currentRingTime += delta;
 
         if ( Input.GetMouseButton( 0 ) ) {
             SetTouchPosition();
@@ -136,7 +132,7 @@ public class ScreenTouchIndicator : MonoBehaviour {
                 m_currentRingTime = 0f;
             }
             var ringValue = m_currentRingTime / m_ringTime;
-            SetRing( ringValue );
+            SetRing( ringValue, m_pingScaleRange );
 
 
             // Set the finger rotation
@@ -156,7 +152,7 @@ public class ScreenTouchIndicator : MonoBehaviour {
                 m_state = e_state.off;
             }
 
-            SetRing( ringValue );
+            SetRing( ringValue, m_fadeScaleRange );
 
 
             // Set the finger rotation

@@ -383,8 +383,7 @@ public class ShipInfo : MonoBehaviour
 		if(m_chartBracket)
 			m_chartBracket.gameObject.SetActive(state);
 		
-		// Reads m_chartBracket even when it was not found above.
-		if(state)
+		if(state && m_chartBracket)
 		{
 			Rendering.SetRendererState(m_chartBracket.gameObject, true);
 		}

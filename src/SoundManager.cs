@@ -269,7 +269,7 @@ public class SoundManager : MonoBehaviour {
 			{
 				toRemove.Add(source);
 			}
-			else if (!source.isPlaying)
+			else if (!source.isPlaying && !m_pausedSources.Contains(source))
 			{
 				toRemove.Add(source);
 				Destroy(source.gameObject);

@@ -40,7 +40,6 @@ public class SubCollision : MonoBehaviour {
 			GameStats.currentConvoy.collisionDamageTaken += dam;
 			SubDamage.Instance.DamageTaken(dam);
 			SoundManager.Instance.PlayClip("ShipCollision");
-			Notifications.WarnPlayer("Rammed!", "an enemy ship has rammed your sub");
 			
 			ShipInfo otherShip = theCollision.transform.GetComponent<ShipInfo>();
 
@@ -48,6 +47,7 @@ public class SubCollision : MonoBehaviour {
 			// at least for now
 			if (otherShip)
 			{
+				Notifications.WarnPlayer("Rammed!", "an enemy ship has rammed your sub");
 				// full to double damage of our sub-to-ship collision
 				int damShip = Random.Range(dam, dam * 2);
 				// The integer Random.Range excludes its maximum, so the ship takes 25 to 49.

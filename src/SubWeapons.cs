@@ -539,7 +539,7 @@ public class SubWeapons : MonoBehaviour
 			{
 				FireDeckGun();
 			}
-			else
+			else if( Input.GetButtonDown( "Fire1" ) )
 			{
 				FireTorpedo();
 			}

@@ -219,9 +219,11 @@ public class Torpedo : MonoBehaviour
 		
 		if (GameSettings.Instance.m_dudTorpedoes)
 		{
-			// m_dud is not reset when dud torpedoes are off, so a pooled torpedo keeps its
-			// previous roll.
 			m_dud = (Random.Range(0.0f, 1.0f) <= m_dudChance);
+		}
+		else
+		{
+			m_dud = false;
 		}
 		
 		m_detonated = false;

@@ -43,6 +43,12 @@ public class WaveGenerator : MonoBehaviour
         m_mesh = GetComponent<MeshFilter>().mesh;
     }
 
+    void OnDestroy()
+    {
+        // The mesh copy made by reading .mesh is this object's own.
+        Destroy(m_mesh);
+    }
+
     void Start()
     {
 	    m_lifetime = GameSettings.Instance.m_waveLifetime;
@@ -63,7 +69,7 @@ public class WaveGenerator : MonoBehaviour
 				Vector3 startPoint = m_position - transform.forward * m_SegmentSpacing * i;
 				section.point = startPoint;
 				section.leftDir = transform.TransformDirection(Vector3.left);
-				section.time = Time.timeSinceLevelLoad - (m_lifetime / totalNumber * i);
+				section.time = m_time - (m_lifetime / totalNumber * i);
 				section.xOffset = m_waveStartOffset + (m_waveSpeed * Mathf.Abs(section.time));
 				section.index = m_index;
 				Segments.Insert(0, section);

@@ -21,10 +21,8 @@ public class XFormer : MonoBehaviour {
 	    }
         if (m_rotateSpeed != Vector3.zero)
         {
-            Vector3 angles = transform.localEulerAngles;
-            // Rotation speed is in degrees per second on local Euler angles.
-            angles += m_rotateSpeed * Time.deltaTime;
-            transform.localEulerAngles = angles;
+            // Rotation speed is in degrees per second about the object's own axes.
+            transform.Rotate(m_rotateSpeed * Time.deltaTime, Space.Self);
         }
 	}
 }

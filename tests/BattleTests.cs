@@ -40,6 +40,29 @@ public class BattleTests : IDisposable
         Assert.DoesNotContain("ERROR", output);
     }
 
+    // A sinking ship leaves debris once it is under, with pieces of every kind, the first one too.
+    [Fact]
+    public void ASunkShipLeavesDebrisOfEveryKind()
+    {
+        GameSettings.Instance.m_ignoreSub = true;
+        Play.Run("RandomMission", "wait 1");
+        Convoy.Instance.m_convoyShips[0].ApplyDamage(100000);
+        Play.Run(null, "wait 40");
+
+        Assert.Contains(PoolMgr.Pool.gameObject.GetComponentsInChildren<DebrisPiece>(true), p => p.name.StartsWith("DebrisPiece0"));
+    }
+
+    // The fire button (Fire1) held for a second launches one torpedo, not one a frame; the HUD's lights show the
+    // state they start in.
+    [Fact]
+    public void HeldFireButtonLaunchesOneTorpedo()
+    {
+        Play.Run("RandomMission", "wait 3", "hold Fire1 1");
+
+        Assert.Equal(24, SubWeapons.Instance.m_torpedoCount);
+        Assert.Equal("LEDGreenOn", GUI2D.Instance.m_decoyLED.GetComponent<tk2dSlicedSprite>().CurrentSprite.name);
+    }
+
     // The chart overlays build their meshes: the torpedo track, the target's track, the touch turn indicator and
     // the periscope timer.
     [Fact]

@@ -76,6 +76,19 @@ public class TrainingTests : IDisposable
         Assert.Contains("Damage | War is hell.", BoxText());
     }
 
+    // A box that a new chapter takes over stands where the new step puts it: the old step's offset does not add up.
+    [Fact]
+    public void ABoxTakenOverByANewChapterKeepsItsPlace()
+    {
+        Play.Run("Wrapper", "click Training", "wait 2", "click Damage and repairing", "wait 2.5");
+        float x = GUIInfoBox.Instance.transform.position.x;
+        Play.Run(null, "click OK", "wait 3");
+        Assert.Contains("bow torpedo tubes took a hit", BoxText());
+        Play.Run(null, "click Menu", "wait 1", "click Damage and repairing", "wait 2.5");
+        Assert.Contains("Damage | War is hell.", BoxText());
+        Assert.Equal(x, GUIInfoBox.Instance.transform.position.x);
+    }
+
     // The damage chapter's steps that name an indicator end when that indicator is pressed.
     [Fact]
     public void DamageIndicatorStepsEndOnTheirIndicator()

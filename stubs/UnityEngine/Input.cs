@@ -68,6 +68,11 @@ namespace UnityEngine
             else s_mouseUp[button] = true;
         }
 
+        public static void SetButton(string buttonName, bool held)
+        {
+            if (held ? s_buttons.Add(buttonName) : s_buttons.Remove(buttonName)) (held ? s_buttonsDown : s_buttonsUp).Add(buttonName);
+        }
+
         public static void SetTouches(Touch[] touches) { s_touches = touches ?? new Touch[0]; }
 
         // ---- what the game reads ----
@@ -82,6 +87,7 @@ namespace UnityEngine
         }
 
         public static bool GetButton(string buttonName) { return s_buttons.Contains(buttonName); }
+        public static bool GetButtonDown(string buttonName) { return s_buttonsDown.Contains(buttonName); }
 
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_mouseDown[button]; }
