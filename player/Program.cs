@@ -142,9 +142,9 @@ public static class Program
         if (name == "Fire1")
         {
             // The input settings' fire button (a key or mouse button under Unity).
-            Input.SetButton(name, true);
+            Input.PressButton(name);
             Frames(Mathf.Max(seconds, FrameTime));
-            Input.SetButton(name, false);
+            Input.ReleaseButton(name);
             Frame();
             return;
         }

@@ -68,9 +68,14 @@ namespace UnityEngine
             else s_mouseUp[button] = true;
         }
 
-        public static void SetButton(string buttonName, bool held)
+        public static void PressButton(string buttonName)
         {
-            if (held ? s_buttons.Add(buttonName) : s_buttons.Remove(buttonName)) (held ? s_buttonsDown : s_buttonsUp).Add(buttonName);
+            if (s_buttons.Add(buttonName)) s_buttonsDown.Add(buttonName);
+        }
+
+        public static void ReleaseButton(string buttonName)
+        {
+            if (s_buttons.Remove(buttonName)) s_buttonsUp.Add(buttonName);
         }
 
         public static void SetTouches(Touch[] touches) { s_touches = touches ?? new Touch[0]; }
