@@ -459,7 +459,7 @@ public class Convoy : MonoBehaviour {
 		if(UnityEngine.Random.Range(1,10) > 5) z = z * -1;
 		
 		// Convoy is automatically positioned towards center of map
-		Vector3 SpawnedPosition = new Vector3((float) x, 0, (float) z);
+		Vector3 SpawnedPosition = new Vector3(x, 0, z);
 		// Heading faces the map origin before the random offset turns it away.
 		float ConvoyHeading = Quaternion.LookRotation(Vector3.zero - SpawnedPosition).eulerAngles.y;
 		if(ConvoyHeading > 360) ConvoyHeading -= 360;

@@ -386,7 +386,7 @@ public class ConvoyDestroyer : MonoBehaviour
         m_collisionAvoidTime = Mathf.Min(m_collisionAvoidTime, 20.0f);
         
         // Torpedoes are slightly more maneuverable, and we get a little more scared of them
-        Torpedo torpPtr = collisionObj.GetComponent<Torpedo>() as Torpedo;
+        Torpedo torpPtr = collisionObj.GetComponent<Torpedo>();
         if (torpPtr != null)
         {
             // Against a torpedo we run 1.8x current speed; if we are stopped this is still zero.
@@ -1047,8 +1047,7 @@ public class ConvoyDestroyer : MonoBehaviour
             if (m_rightRack)
             {
                 // Fire right
-                UnityEngine.Object depthChargeObj = UnityEngine.Object.Instantiate(m_depthChargeObj, m_dropChargePointRight.transform.position, transform.rotation);
-                GameObject depthCharge = depthChargeObj as GameObject;
+                GameObject depthCharge = UnityEngine.Object.Instantiate(m_depthChargeObj, m_dropChargePointRight.transform.position, transform.rotation) as GameObject;
                 DepthCharge dcScript = depthCharge.GetComponent<DepthCharge>();
                 Vector3 velocity = transform.TransformDirection(m_dropChargeVelocityRight);
                 dcScript.SetInitialVelocity(velocity);
@@ -1059,8 +1058,7 @@ public class ConvoyDestroyer : MonoBehaviour
             else
             {
                 // Fire left
-                UnityEngine.Object depthChargeObj = UnityEngine.Object.Instantiate(m_depthChargeObj, m_dropChargePointLeft.transform.position, transform.rotation);
-                GameObject depthCharge = depthChargeObj as GameObject;
+                GameObject depthCharge = UnityEngine.Object.Instantiate(m_depthChargeObj, m_dropChargePointLeft.transform.position, transform.rotation) as GameObject;
                 DepthCharge dcScript = depthCharge.GetComponent<DepthCharge>();
                 Vector3 velocity = transform.TransformDirection(m_dropChargeVelocityLeft);
                 dcScript.SetInitialVelocity(velocity);
@@ -1912,7 +1910,7 @@ public class ConvoyDestroyer : MonoBehaviour
         }
 
         // Decide when to disengage
-        float unitTime = 1.0f - ((float)m_timeSinceTargetContact / m_maxSearchTime[(int)GameSettings.Difficulty]);
+        float unitTime = 1.0f - (m_timeSinceTargetContact / m_maxSearchTime[(int)GameSettings.Difficulty]);
         unitTime = Mathf.Clamp01(unitTime);
         return unitTime;
     }

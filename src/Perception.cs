@@ -27,7 +27,7 @@ public class Perception : MonoBehaviour
 		// are we detectable?
 		SubDamage.e_DamageState topState = SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope);
 		m_submerged = (m_periscope.transform.position.y < 0.0f ||
-		((int)topState >= (int)SubDamage.e_DamageState.offline && !SubMovement.Instance.m_surfaced));
+		(topState >= SubDamage.e_DamageState.offline && !SubMovement.Instance.m_surfaced));
 		
 		m_visionRange = 4000; // metres
 		
@@ -45,7 +45,7 @@ public class Perception : MonoBehaviour
 				
 				if(sonarState == SubDamage.e_DamageState.damaged)
 					m_visionRange *= 0.5f;
-				else if((int)sonarState >= (int)SubDamage.e_DamageState.offline)
+				else if(sonarState >= SubDamage.e_DamageState.offline)
 					m_visionRange = 0.0f;
 			}
 			// on surface

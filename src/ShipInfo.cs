@@ -130,7 +130,7 @@ public class ShipInfo : MonoBehaviour
 			{
 				// Levels 0 to 4 scale linearly with scope time; with a lock time of 8, 6 seconds
 				// gives (int)(4*0.75) = 3.
-				m_knownInfoLevel = (int)(4f*(m_targetedTime/(float)SubWeapons.m_targetLockTime));
+				m_knownInfoLevel = (int)(4f*(m_targetedTime/SubWeapons.m_targetLockTime));
 			}
 			else
 			{
@@ -216,7 +216,7 @@ public class ShipInfo : MonoBehaviour
 				// On hiding, a marker keeps heading and speed at the moment of loss so the last
 				// known track can be drawn; it is removed when the ship reappears.
 				LKTMarker = FXManager.Instance.AddFXAtPosition(FXManager.FxType.LastKnownPosition, this.gameObject.transform.position);
-				LKTMarker.localScale = new Vector3((float)Length, (float)Length, (float)Length);
+				LKTMarker.localScale = new Vector3(Length, Length, Length);
 				m_lastKnownPosition = LKTMarker.GetComponent<LastKnownPosition>();
 				m_lastKnownPosition.m_lastKnownHeading = this.transform.forward;
 				m_lastKnownPosition.m_lastKnownSpeed = Speed;
@@ -242,7 +242,7 @@ public class ShipInfo : MonoBehaviour
 			if(!m_chartViewProxy)
 			{
 				m_chartViewProxy = FXManager.Instance.AddFXAtPosition(FXManager.FxType.LastKnownPosition, this.gameObject.transform.position);
-				m_chartViewProxy.localScale = new Vector3((float)Length, (float)Length, (float)Length);
+				m_chartViewProxy.localScale = new Vector3(Length, Length, Length);
 				LastKnownPosition chartSighting = m_chartViewProxy.GetComponent<LastKnownPosition>();
 				chartSighting.SetColor(GetTargetColor(this));
 				chartSighting.PositionOnly();
