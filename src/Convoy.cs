@@ -324,7 +324,7 @@ public class Convoy : MonoBehaviour {
 		Vector2 zRange = new Vector2();
 			
 		//  grid size of (shipGridDimension x shipGridDimension)
-		List<Vector2> shipPOsList = new List<Vector2>();
+		List<Vector2> shipPosList = new List<Vector2>();
 
 		for(int i = 1; i <= shipGridDimension; i++) {		// for each column
 			for(int j = 1; j <= shipGridDimension; j++) {	// for each row
@@ -333,13 +333,13 @@ public class Convoy : MonoBehaviour {
 				Vector2 pos = new Vector2(m_shipSpacing.x * (i-1), -m_shipSpacing.y * (j-1));
 				pos.x += UnityEngine.Random.Range(-m_PlacementSlop, m_PlacementSlop);
 				pos.y += UnityEngine.Random.Range(-m_PlacementSlop, m_PlacementSlop);
-				shipPOsList.Add(pos);
+				shipPosList.Add(pos);
 			}
 		}
 
 		int highLevelCount = 0;
 		for(int i = 0; i < numTransports; i++) {
-			Vector2 shipPos = shipPOsList[i];
+			Vector2 shipPos = shipPosList[i];
 			int whaleChance = 12;
 			if(maxLevel > 1) {
 				if(GameSettings.PatrolMode() && Patrol.Instance.m_convoySpotted)
@@ -500,8 +500,8 @@ public class Convoy : MonoBehaviour {
 		m_speed = speed;
 		
 		int numTransports = 0;					// Fine (and better) tuned transports ignore crippled ones
-		int numDamafedTransports = 0;			// Damaged Transports
-		float slowestDamagedTransportSpeed = 0;
+		int numDamagedTransports = 0;			// Damaged Transports
+		float fastestDamagedTransportSpeed = 0;
 		
 		foreach(ShipInfo ship in m_convoyShips)
 		{
@@ -519,18 +519,18 @@ public class Convoy : MonoBehaviour {
 			{
 				if(ship.Role == ShipInfo.RoleType.Transport)
 				{
-					numDamafedTransports++;
-					// Despite the name this keeps the fastest damaged transport, and that speed is
+					numDamagedTransports++;
+					// This keeps the fastest damaged transport, and that speed is
 					// used only when every transport is damaged.
-					if(ship.maxSpeed > slowestDamagedTransportSpeed)
-						slowestDamagedTransportSpeed = ship.maxSpeed;
+					if(ship.maxSpeed > fastestDamagedTransportSpeed)
+						fastestDamagedTransportSpeed = ship.maxSpeed;
 				}
 			}
 		}
 		
-		if(numTransports == 0 && numDamafedTransports > 0) // All transports are crippled, slow ships down to slowest boat!
+		if(numTransports == 0 && numDamagedTransports > 0) // All transports are crippled, slow ships down to slowest boat!
 		{
-			m_speed = slowestDamagedTransportSpeed;
+			m_speed = fastestDamagedTransportSpeed;
 		}
 		
 		foreach(ConvoyDestroyer convoyDestroyer in m_convoyDestroyers)
@@ -723,11 +723,11 @@ public class Convoy : MonoBehaviour {
 	}
 
 	public void AlertNearbyEscorts(Vector3 position, float range) {
-		float sqrNarrowCone = range * range;
+		float sqrRange = range * range;
 		foreach(ShipInfo ship in m_convoyShips) {
 			if(ship.Role == ShipInfo.RoleType.Escort) {
 				Vector3 vecDiff = ship.transform.position - position;
-	            if (vecDiff.sqrMagnitude <= sqrNarrowCone)
+	            if (vecDiff.sqrMagnitude <= sqrRange)
 	            {
 					// within range
 	            	ConvoyDestroyer destroyer = ship.GetComponent<ConvoyDestroyer>();

@@ -208,8 +208,8 @@ public class Pathing : MonoBehaviour {
 			pathPoint = -centerOffset;
 
 			// Angle swept after time seconds, converted to radians.
-			float turnAngleDegrees = m_turnRate * time * Mathf.Deg2Rad;
-			pathPoint = pathPoint.RotateY( turnAngleDegrees );
+			float turnAngleRadians = m_turnRate * time * Mathf.Deg2Rad;
+			pathPoint = pathPoint.RotateY( turnAngleRadians );
 
 			pathPoint = pathPoint + turnCenter;
 		}

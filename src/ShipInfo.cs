@@ -440,11 +440,11 @@ public class ShipInfo : MonoBehaviour
 				m_targetedTorpedoes.Remove(torpedo);
 			else
 			{
-				float timePatTarget = torpedo.GetTimeToTarget();
+				float timeToTarget = torpedo.GetTimeToTarget();
 				
-				if(timePatTarget >= 0 && (timePatTarget < timeToImpact || timeToImpact < 0))
+				if(timeToTarget >= 0 && (timeToTarget < timeToImpact || timeToImpact < 0))
 				{
-					timeToImpact = timePatTarget;
+					timeToImpact = timeToTarget;
 				}
 			}
 		}
