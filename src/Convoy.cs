@@ -435,7 +435,7 @@ public class Convoy : MonoBehaviour {
 	}
 
 	public void Create(Vector2 shipCounts) {
-		// On expert difficulty the convoy spawns farther away (2100-2500 vs 1200-2500)
+		// On Sim difficulty the convoy spawns farther away (2100-2500 vs 1200-2500)
 		// Early patrol encounters on easier difficulties spawn closer
 		int minRange = 1200;
 		int maxRange = 2500;

@@ -1248,7 +1248,7 @@ public class ConvoyDestroyer : MonoBehaviour
 
     void UpdateZigzagHeading(float heading)
     {
-        // Zigzag runs on every difficulty except normal. The side flips every m_zigzagTime
+        // Zigzag runs on every difficulty except Easy. The side flips every m_zigzagTime
         // seconds, offsetting the heading by plus or minus m_zigzagAngle.
         if (GameSettings.Difficulty!=GameSettings.e_Difficulty.Easy)
         {
