@@ -549,7 +549,7 @@ public class GameStats : MonoBehaviour
   {
     string post_url = Database.GetAddStatsURL();
     post_url += "&mode=highscore";
-    post_url += "&version=" + 4;
+    post_url += "&version=" + Database.leaderboardVersion;
     post_url += "&playername=" + WWW.EscapeURL(playername);
     post_url += "&gameid=" + m_gameID;
     post_url += "&difficulty=" + (int)GameSettings.Difficulty;
