@@ -101,7 +101,7 @@ public class GameSettings : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 
 		if (Screen.height > 0)
-			m_aspectRatio = (float)Screen.width / (float)Screen.height;
+			m_aspectRatio = (float)Screen.width / Screen.height;
 
 		LoadSettings();
 	}

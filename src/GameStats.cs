@@ -237,7 +237,7 @@ public class GameStats : MonoBehaviour
     if (val2 == 0)
       return string.Empty;
     
-    float percentage = ((float)val1 / (float)val2) * 100f;
+    float percentage = ((float)val1 / val2) * 100f;
     return " (" + Mathf.RoundToInt(percentage) + "%)";
   }
 
@@ -427,10 +427,9 @@ public class GameStats : MonoBehaviour
   IEnumerator PostGame()
   {
     m_gameID = 0;
-    bool connected = true;
     // Exits quietly when offline, so no results are posted.
     yield return StartCoroutine(Database.Instance.CheckNetworkConnection());
-    if (Database.Instance.m_connected != connected)
+    if (Database.Instance.m_connected != true)
       yield break;
 
     {
@@ -519,7 +518,6 @@ public class GameStats : MonoBehaviour
   /// </summary>
   public IEnumerator AskSaveNetworkHighScore(int score, float time)
   {
-    bool connected = true;
     yield return StartCoroutine(GUIYesNoBox.Instance.QueryUser("Would you like to post your score to\nthe Crash Dive leaderboard?", "Menu"));
     if (GUIYesNoBox.Instance.m_response == true)
     {
@@ -533,7 +531,7 @@ public class GameStats : MonoBehaviour
       GameSettings.SaveUserName(username);
 
       yield return StartCoroutine(Database.Instance.CheckNetworkConnection(true));
-      if (Database.Instance.m_connected != connected)
+      if (Database.Instance.m_connected != true)
         yield break;
       
       yield return StartCoroutine(Instance.SaveNetworkHighScore(username, score, time));

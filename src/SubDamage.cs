@@ -296,7 +296,7 @@ public class SubDamage : MonoBehaviour
         this.m_locations.Add(new LocationDamage("Aft Torpedoes", e_Location.aftTorpedo, "prevents use of the aft torpedo tube."));
         
         // Eleven locations, so the sum of damageLevels never exceeds this.
-        this.m_maxDamage = (float)this.m_locations.Count;
+        this.m_maxDamage = this.m_locations.Count;
     }
 
     void Start()
@@ -416,7 +416,7 @@ public class SubDamage : MonoBehaviour
         float curY = 300.0f;
         for (int i = this.m_locations.Count - 1; i >= 0; i--)
         {
-            LocationDamage part = (LocationDamage)this.m_locations[i];
+            LocationDamage part = this.m_locations[i];
 
             GameObject gameObj = part.GUIdamageIndicator.gameObject;
 
@@ -583,7 +583,7 @@ public class SubDamage : MonoBehaviour
             float overallDam = 0;
             foreach (LocationDamage dam in m_locations)
             {
-                overallDam += (float)dam.damageLevel;
+                overallDam += dam.damageLevel;
             }
 
             // Flooding repair time grows with total damage and difficulty but never shrinks.

@@ -719,7 +719,7 @@ public class SubWeapons : MonoBehaviour
 		
 		// Aims a sixth of the ship's length ahead of its centre. For example, a 120-unit ship puts
 		// the aim point 20 units forward.
-		Vector3 forwardMod = targetObj.transform.forward * ((float)targetObjShipInfo.Length * 0.167f);
+		Vector3 forwardMod = targetObj.transform.forward * (targetObjShipInfo.Length * 0.167f);
 		Vector3 targetPointPos = forwardMod + targetObj.transform.position;
 		
 		Vector3 torpedoToTarget = targetPointPos - m_torpedoTubes[m_activeTorpedoTube].transform.position;
