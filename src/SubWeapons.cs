@@ -396,7 +396,7 @@ public class SubWeapons : MonoBehaviour
 			}
 		}
 
-		// This returns true whenever the gun was enabled and the view was not Sub, even if
+		// This returns true whenever the gun was enabled and the view was not Chart, even if
 		// DeckGunFire declined the shot.
 		return true;
 	}
@@ -428,7 +428,7 @@ public class SubWeapons : MonoBehaviour
 		{
 			fwd = transform.forward;
 			pos = transform.position;
-			// The Sub camera does no raycast. Its origin is raised 10 units and used only for the
+			// The Chart camera does no raycast. Its origin is raised 10 units and used only for the
 			// arc check and tube choice.
 			pos.y += 10.0f;
 		}
