@@ -745,7 +745,7 @@ public class GUI2D : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             float vs = GetNumberWheelVs(Mathf.Abs(SubMovement.Instance.positiony), (i + 1), ref digits);
-            m_depthGaugeNumbers[i].renderer.material.SetTextureOffset("_MainTex", new Vector2((float)0, vs));
+            m_depthGaugeNumbers[i].renderer.material.SetTextureOffset("_MainTex", new Vector2(0f, vs));
         }
 
         // Above 999 only the lowest three digits show, because the hundreds wheel uses % 10.
@@ -817,7 +817,7 @@ public class GUI2D : MonoBehaviour
     {
         // SubWeapons holds the true active tube, and the display follows it here.
         // TorpedoTubeToggleButtonPressed only flips that value.
-        if (m_activeTorpedoTube != (int)SubWeapons.Instance.m_activeTorpedoTube)
+        if (m_activeTorpedoTube != SubWeapons.Instance.m_activeTorpedoTube)
         {
             SwitchTorpedoTubes();
         }

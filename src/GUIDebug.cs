@@ -230,8 +230,8 @@ public class GUIDebug : MonoBehaviour
 
 	void Start()
 	{
-		m_buttonWidth =(int)((float)Screen.width*0.15f);
-		m_buttonHeight  =(int)((float)Screen.height*0.08f);
+		m_buttonWidth =(int)(Screen.width*0.15f);
+		m_buttonHeight  =(int)(Screen.height*0.08f);
 
 		// Requires an object named Sub carrying ShipInfo when the overlay starts; the health line
 		// and damage button read it.

@@ -176,8 +176,7 @@ public class GUIItem : MonoBehaviour
 			m_textTypeTimer = Time.realtimeSinceStartup - m_textTypeStartTime;
 
 			// At 80 characters per second, 0.5 s of typing shows 40 characters.
-			float sillytime = m_textTypeTimer * m_typeSpeed;
-			int char_count = (int)(sillytime);
+			int char_count = (int)(m_textTypeTimer * m_typeSpeed);
 			if (char_count >= m_textString.Length)
 			{
 				char_count = m_textString.Length;
@@ -226,7 +225,7 @@ public class GUIItem : MonoBehaviour
 	internal void SetTexture(string textureName)
 	{
 		Texture2D texture = Resources.Load<Texture2D>(textureName);
-		m_imageTexture.localScale = new Vector3((float)texture.width, (float)texture.height, 1);
+		m_imageTexture.localScale = new Vector3(texture.width, texture.height, 1);
 		m_imageTextureMaterial.mainTexture = texture;
 		m_imageTexture.gameObject.SetActive(true);
 
@@ -372,7 +371,7 @@ public class GUIItem : MonoBehaviour
 
 	public void SetLayer(string layerName)
 	{
-		LayerMask newLayer = (LayerMask)LayerMask.NameToLayer(layerName);
+		int newLayer = LayerMask.NameToLayer(layerName);
 		this.gameObject.layer = newLayer;
 		
 		Transform[] allChildren = gameObject.GetComponentsInChildren<Transform>(true);

@@ -100,7 +100,7 @@ public class GUIMain : MonoBehaviour
 		
 		// With the 80 pixel floor the factor is at least 0.89; on a 1080 pixel screen the button
 		// is 135 and the factor 1.5.
-		float	scaleFactor	= (float)m_buttonSize / 90f;
+		float	scaleFactor	= m_buttonSize / 90f;
 		m_depthGaugeSize	*= scaleFactor;
 		m_ThrottleGaugeSize	*= scaleFactor;
 		
@@ -218,10 +218,10 @@ public class GUIMain : MonoBehaviour
 			
 		// Throttle runs from -1 to 1, so full ahead moves the indicator up by half a button and
 		// full reverse down by the same.
-		indicatorPos		-= (int)((float)gaugeLength * ( SubMovement.Instance.m_throttle ) );
+		indicatorPos		-= (int)(gaugeLength * ( SubMovement.Instance.m_throttle ) );
 		
 		// and center in the thumb src rect
-		indicatorPos	-= (int)((float)m_ThrottleGaugeSize[3] / 2f);
+		indicatorPos	-= (int)(m_ThrottleGaugeSize[3] / 2f);
 		
 		
 		// Zero is the unset value, so the first frame snaps the indicator into place instead of

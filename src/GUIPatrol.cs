@@ -404,7 +404,7 @@ public class GUIPatrol : MonoBehaviour {
   private void SetLighting(System.TimeSpan span) {
     
     // Despite the name this is fractional hours, for example 6:30 gives 6.5.
-    float nowMinutes = (float)span.Hours + ((float)span.Minutes/60f);
+    float nowMinutes = span.Hours + (span.Minutes/60f);
     // The lighting day covers 5 to 18 plus a 4-hour fade, 17 hours in all, so full darkness begins
     // at 22:00.
     float dayRange = (m_daylightHours.y - m_daylightHours.x) + m_daylightFadeDuration;
