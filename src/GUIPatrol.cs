@@ -167,7 +167,7 @@ public class GUIPatrol : MonoBehaviour {
 
     // One real second is 600 game minutes, so a game day (1440 minutes) passes in 2.4 real
     // seconds.
-    float timeInc = Time.deltaTime * 600f;
+    float timeInc = Time.deltaTime * Patrol.m_gameSpeed;
     Patrol.Instance.m_progress += timeInc;
     
     // Fuel running out ends the patrol once; the flag keeps later frames from starting a second
@@ -403,25 +403,25 @@ public class GUIPatrol : MonoBehaviour {
   
   private void SetLighting(System.TimeSpan span) {
     
-    // Despite the name this is fractional hours, for example 6:30 gives 6.5.
-    float nowMinutes = span.Hours + (span.Minutes/60f);
+    // Fractional hours, for example 6:30 gives 6.5.
+    float nowHours = span.Hours + (span.Minutes/60f);
     // The lighting day covers 5 to 18 plus a 4-hour fade, 17 hours in all, so full darkness begins
     // at 22:00.
     float dayRange = (m_daylightHours.y - m_daylightHours.x) + m_daylightFadeDuration;
     
-    float minutesSinceDawn = Mathf.Clamp(nowMinutes - m_daylightHours.x, 0, dayRange);
-    m_daylightValue = minutesSinceDawn / dayRange;
+    float hoursSinceDawn = Mathf.Clamp(nowHours - m_daylightHours.x, 0, dayRange);
+    m_daylightValue = hoursSinceDawn / dayRange;
     
     float lightValue = 0f;
     GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Night;
     // Sunrise ramps light from 0 at 5:00 to 1 at 9:00; sunset ramps from 1 at 18:00 to 0 at 22:00;
     // e.g. 20:00 gives 0.5.
-    if (nowMinutes > m_daylightHours.x && nowMinutes < m_daylightHours.y + m_daylightFadeDuration) {
-      if (nowMinutes > m_daylightHours.y) {
-        lightValue = 1f - ((nowMinutes - m_daylightHours.y) / m_daylightFadeDuration);
+    if (nowHours > m_daylightHours.x && nowHours < m_daylightHours.y + m_daylightFadeDuration) {
+      if (nowHours > m_daylightHours.y) {
+        lightValue = 1f - ((nowHours - m_daylightHours.y) / m_daylightFadeDuration);
         GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Sunset;
-      } else if (nowMinutes < m_daylightHours.x + m_daylightFadeDuration) {
-        lightValue = ((nowMinutes - m_daylightHours.x) / m_daylightFadeDuration);
+      } else if (nowHours < m_daylightHours.x + m_daylightFadeDuration) {
+        lightValue = ((nowHours - m_daylightHours.x) / m_daylightFadeDuration);
         GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Sunrise;
       } else {
         lightValue = 1f;
@@ -613,14 +613,14 @@ public class GUIPatrol : MonoBehaviour {
     centeredPosition.z = -10;
     
     Bounds bounds = m_mapBounds;
-    // Names are swapped: orthographic size is the vertical half-extent, and size times aspect is
-    // the horizontal one, which is applied to x.
-    float mapCamHorzExtent = m_mapCamera.GetComponent<Camera>().orthographicSize;
-    float mapCamVertExtent = mapCamHorzExtent * GameSettings.Instance.m_aspectRatio;
+    // Orthographic size is the vertical half-extent, and size times aspect is the horizontal one,
+    // which is applied to x.
+    float mapCamVertExtent = m_mapCamera.GetComponent<Camera>().orthographicSize;
+    float mapCamHorzExtent = mapCamVertExtent * GameSettings.Instance.m_aspectRatio;
     // The bounds shrink by the camera's half-extents so the view edge never leaves the map; if the
     // map is smaller than the view, min exceeds max and Clamp pins to min.
-    bounds.min = new Vector3(bounds.min.x + mapCamVertExtent, bounds.min.y + mapCamHorzExtent, 0f);
-    bounds.max = new Vector3(bounds.max.x - mapCamVertExtent, bounds.max.y - mapCamHorzExtent, 0f);
+    bounds.min = new Vector3(bounds.min.x + mapCamHorzExtent, bounds.min.y + mapCamVertExtent, 0f);
+    bounds.max = new Vector3(bounds.max.x - mapCamHorzExtent, bounds.max.y - mapCamVertExtent, 0f);
     
     centeredPosition.x = Mathf.Clamp(centeredPosition.x, bounds.min.x, bounds.max.x);
     centeredPosition.y = Mathf.Clamp(centeredPosition.y, bounds.min.y, bounds.max.y);
@@ -640,7 +640,7 @@ public class GUIPatrol : MonoBehaviour {
     m_fuelTextShadowMesh.text = fuelStr;
 
     // 113 is used as the full tank; percentage and bar width are both scaled by it.
-    float fuelPercent = Patrol.Instance.m_fuel / 113f;
+    float fuelPercent = Patrol.Instance.m_fuel / Patrol.m_maxFuelCapacity;
     string percentStr = "(" + ((int)(fuelPercent * 100)).ToString() + "%)";
     m_fuelPercentMesh.text = percentStr;
     m_fuelPercentShadowMesh.text = percentStr;
