@@ -41,9 +41,9 @@ public class ConvoySpotMarker : MonoBehaviour {
 		ConvoySpotMarker marker = geo.GetComponent<ConvoySpotMarker>();
 		marker.m_birthtime = birthtime;
 
-		GameObject OOBChild = GameObject.Find("Convoy Spotted Markers");
+		GameObject markerParent = GameObject.Find("Convoy Spotted Markers");
 		geo.name = idx.ToString();
-		geo.transform.parent = OOBChild.transform;
+		geo.transform.parent = markerParent.transform;
 		
 		geo.transform.localScale *= UnityEngine.Random.Range(0.8f, 1.33f);
 	}
