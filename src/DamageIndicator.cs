@@ -71,7 +71,7 @@ public class DamageIndicator : MonoBehaviour {
 		if (GUIDamageMap.Instance.IsOpen() && GUIDamageMap.Instance.m_locdmg == locDamage) {
 			return;
 		}
-		GUIDamageMap.Instance.Display(locDamage); 
+		GUIDamageMap.Instance.Show(locDamage); 
 	}
 	
 	void Update() {

@@ -157,9 +157,4 @@ public class GUIDamageMap : GUIItem
 
 		m_animating = false;
 	}
-
-	public void Display (SubDamage.LocationDamage locdmg)
-	{
-		Show (locdmg);
-	}
 }
