@@ -1173,7 +1173,7 @@ public class GUI2D : MonoBehaviour
 
     /// <summary>
     /// Checks, in order, the zoomed GUI camera, then the fixed GUI camera, then ships. A ship
-    /// counts only in the map view, where the camera type is None. A touch on a ship targets it,
+    /// counts only in the map view, where the camera type is Chart. A touch on a ship targets it,
     /// and true tells the caller the touch was used.
     /// </summary>
     public bool TouchedGUI()
