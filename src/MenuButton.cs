@@ -16,7 +16,7 @@ public class MenuButton : MenuItemBase {
 		
 		// The prefab's UI item sends its click to ButtonClicked on this object.
 		tk2dUIItem uiItem = m_itemObj.GetComponent<tk2dUIItem>();
-		if ((bool)uiItem) {
+		if (uiItem) {
 			uiItem.sendMessageTarget = m_itemObj;
 			uiItem.SendMessageOnClickMethodName = "ButtonClicked";
 		}

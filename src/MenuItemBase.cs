@@ -44,7 +44,7 @@ public class MenuItemBase : MonoBehaviour {
 		m_collider = m_itemObj.GetComponent<BoxCollider>();
 		Transform bg = m_itemObj.transform.FindChild("BG");
 		// The background child is optional; tinting and sizing are skipped when it is absent.
-		if ((bool)bg) {
+		if (bg) {
 			m_background = bg.GetComponent<tk2dSlicedSprite>();
 			m_background.dimensions = new Vector2(width, height);
 		}
@@ -126,7 +126,7 @@ public class MenuItemBase : MonoBehaviour {
 			tint.a = 0.75f;
 		}
 		
-		if ((bool)m_background) {
+		if (m_background) {
 			m_background.color = tint;
 		}
 	}

@@ -26,7 +26,7 @@ public class MenuPatrol : Menu {
 		get {
 			if (instance == null) {
 				GameObject go = GameObject.Find("MenuPatrol");
-				if ((bool)go) {
+				if (go) {
 					instance = go.GetComponent<MenuPatrol>();
 				}
 				if (instance == null) {

@@ -21,7 +21,7 @@ public class MenuTutorial : Menu {
 		get {
 			if (instance == null) {
 				GameObject go = GameObject.Find("MenuTutorial");
-				if ((bool)go) {
+				if (go) {
 					instance = go.GetComponent<MenuTutorial>();
 				}
 				if (instance == null) {

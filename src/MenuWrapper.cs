@@ -21,7 +21,7 @@ public class MenuWrapper : Menu {
 		get {
 			if (instance == null) {
 				GameObject go = GameObject.Find("MenuWrapper");
-				if ((bool)go) {
+				if (go) {
 					instance = go.GetComponent<MenuWrapper>();
 				}
 				if (instance == null) {

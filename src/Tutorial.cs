@@ -139,8 +139,8 @@ public class Tutorial : MonoBehaviour {
 
 		m_sub.rigidbody.velocity = Vector3.zero;
 		m_sub.rigidbody.angularVelocity = Vector3.zero;
-		WakeGenerator[] wakes = (WakeGenerator[])m_sub.GetComponentsInChildren<WakeGenerator>();
-		WaveGenerator[] waves = (WaveGenerator[])m_sub.GetComponentsInChildren<WaveGenerator>();
+		WakeGenerator[] wakes = m_sub.GetComponentsInChildren<WakeGenerator>();
+		WaveGenerator[] waves = m_sub.GetComponentsInChildren<WaveGenerator>();
 		// Wakes and waves are cleared so no trail is drawn from the old position to the reset
 		// point.
 		foreach (WakeGenerator wakeGenerator in wakes) wakeGenerator.Clear();
