@@ -184,7 +184,7 @@ public class Highscores : MonoBehaviour
 		
 		// Index 0 is Patrol and 1 to 3 are Challenge missions. The arrow buttons are switched on
 		// and off to match this range.
-		m_gameIndex = Mathf.Clamp(m_gameIndex, 0, 3);
+		m_gameIndex = Mathf.Clamp(m_gameIndex, 0, ChallengeMenu.ChallengeCount);
 
 		if(m_gameIndex == 0)
 		{
@@ -299,7 +299,7 @@ public class Highscores : MonoBehaviour
         // Back only applies among Challenge missions. Next also leads from Patrol into the first
         // mission, and stops at index 3.
         m_backButton.SetActive(m_mode == e_Mode.Network && m_gameType == GameSettings.e_GameType.Challenge);
-        m_nextButton.SetActive(m_mode == e_Mode.Network && (m_gameType == GameSettings.e_GameType.Patrol || m_gameIndex < 3));
+        m_nextButton.SetActive(m_mode == e_Mode.Network && (m_gameType == GameSettings.e_GameType.Patrol || m_gameIndex < ChallengeMenu.ChallengeCount));
 	}
 
 	Transform AddDataRow(Vector3 pos)
@@ -655,7 +655,7 @@ public class Highscores : MonoBehaviour
 	{
 		string url = "http://ralvalia.example/crashdivedata/gethighscores5.php?";
 		url += "difficulty="+((int)difficulty);
-		url += "&version=" + 4;
+		url += "&version=" + Database.leaderboardVersion;
 		url += "&gametype="+ ((int)gameType);
 		url += "&gameindex=" + gameIndex;
 		url += "&start=" + start;
@@ -711,7 +711,7 @@ public class Highscores : MonoBehaviour
 	{
 		m_minHighScore = 0;
 		string url = Database.GetAddStatsURL();
-		url += "&version=" + 4;
+		url += "&version=" + Database.leaderboardVersion;
 		url += "&gametype="+ ((int)gameType);
 		url += "&gameindex=" + gameIndex;
 		url += "&mode=getminscore";
