@@ -19,10 +19,10 @@ public class Notifications : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				GameObject gamePickup = GameObject.Find("NotificationBar");
-				if (gamePickup)
+				GameObject notificationBar = GameObject.Find("NotificationBar");
+				if (notificationBar)
 				{
-					instance = gamePickup.GetComponent<Notifications>();
+					instance = notificationBar.GetComponent<Notifications>();
 				}
 			}
 			return instance;
