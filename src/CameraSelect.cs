@@ -51,7 +51,7 @@ public class CameraSelect : MonoBehaviour {
 		// target or above it.
 		bool submerged = SubMovement.Instance.positiony >=
 			SubMovement.m_depthTargets[1]-0.5f;
-		bool damaged = (int)SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= 2;
+		bool damaged = SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= SubDamage.e_DamageState.offline;
 		return submerged && !damaged;
 	}
 	
@@ -60,7 +60,7 @@ public class CameraSelect : MonoBehaviour {
 		// scope, or to the chart if the scope damage state is 2 or more.
 		if(SubMovement.Instance.m_submerged || SubMovement.m_diveState == SubMovement.DiveState.diving) {
 			// submerging, scope readout available
-			if((int)SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= 2)
+			if(SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) >= SubDamage.e_DamageState.offline)
 				return CameraType.Chart;
 			else
 				return CameraType.Periscope;
@@ -121,7 +121,7 @@ public class CameraSelect : MonoBehaviour {
 		if(m_currentCameraType == CameraType.Periscope) {
 			// Any periscope damage, even the lowest state, locks the zoom level, and this happens
 			// before the FOV is applied.
-			if(SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) > 0)
+			if(SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) > SubDamage.e_DamageState.fine)
 				return;
 		}
 		// prevent zoomed in near field clipping

@@ -18,7 +18,7 @@ public class CameraShake : MonoBehaviour {
 			return;
 		CameraShake shake = camera.AddComponent<CameraShake>();
 		shake.m_intensity = intensity;
-		GameObject mainCameraObject = CameraSelect.m_cameras[0];
+		GameObject mainCameraObject = CameraSelect.m_cameras[(int)CameraSelect.CameraType.Chart];
 		if(camera.name == mainCameraObject.name) {
 			// The chart camera looks straight down, so its shake is anchored to a fixed 90 degree
 			// pitch to stop drift.
