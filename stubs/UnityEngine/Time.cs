@@ -4,7 +4,6 @@ namespace UnityEngine
     public static class Time
     {
         internal static double s_time;
-        internal static double s_unscaledTime;
         internal static double s_realtime;
         internal static double s_levelLoadTime;
         internal static float s_deltaTime;
@@ -32,7 +31,6 @@ namespace UnityEngine
         {
             frameCount++;
             s_unscaledDeltaTime = dt;
-            s_unscaledTime += dt;
             s_realtime += dt;
             s_deltaTime = dt * s_timeScale;
             s_time += s_deltaTime;
@@ -41,7 +39,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_time = s_unscaledTime = s_realtime = s_levelLoadTime = 0;
+            s_time = s_realtime = s_levelLoadTime = 0;
             s_deltaTime = s_unscaledDeltaTime = s_smoothDeltaTime = 0f;
             s_inFixedUpdate = false;
             s_timeScale = 1f;
