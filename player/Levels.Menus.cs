@@ -202,7 +202,7 @@ public static class MenuLevels
 
     static void Wrapper()
     {
-        GameObject gui = Common();
+        Common();
         // Continue Patrol loads the saved convoys, whose counts are per ship type of "ShipDatabase".
         CombatLevels.ShipDatabase(CombatLevels.ShellPrefab());
         MenuOn(Go("MenuWrapper", null, typeof(MenuWrapper)).GetComponent<MenuWrapper>());
@@ -268,7 +268,7 @@ public static class MenuLevels
 
     static void Patrol()
     {
-        GameObject gui = Common();
+        Common();
 
         GameObject map = Go("MapCamera", null, typeof(Camera));
         map.transform.position = new Vector3(0, 0, -10);
@@ -304,7 +304,7 @@ public static class MenuLevels
 
         // The header and buttons in GUI pixels (tagged "GUI": a press there does not move the sub), in front of the
         // map's bounds box, so the GUI camera's hit test meets a button first.
-        gui = Go("GUI");
+        GameObject gui = Go("GUI");
         gui.transform.position = new Vector3(0, 0, -10);
         GameObject header = Child(gui, "Header", new Vector3(0, Height - 40, -1));
         Text(header, "TimeText", "", new Vector3(100, 0, 0));

@@ -79,8 +79,7 @@ static class Scene
     // Blank art: a sound of some length, a plain material, an empty sprite.
     public static AudioClip Clip(string name, float seconds)
     {
-        AudioClip clip = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
-        return clip;
+        return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
     }
 
     public static Material Mat(Color color)
