@@ -529,8 +529,8 @@ public static class CombatLevels
         GameObject hud = Go("HUD", gui.transform);
         hud.transform.position = Vector3.zero;
         Child(hud, "CameraMasks", new Vector3(512, 384, 10));
-        GameObject anchor = Child(hud, "AnchorBottomRight", new Vector3(1024, 0, 0));
-        anchor.transform.position = new Vector3(1024, 0, 0);
+        GameObject anchor = Child(hud, "AnchorBottomRight", new Vector3(MenuLevels.Width, 0, 0));
+        anchor.transform.position = new Vector3(MenuLevels.Width, 0, 0);
 
         // Left panel: battery, throttle, speed.
         GameObject battery = Child(hud, "Batteries", new Vector3(60, 700, 0));
@@ -538,7 +538,7 @@ public static class CombatLevels
         Led(battery, "BatteriesLED", new Vector3(30, 0, 0));
         GameObject throttle = Child(hud, "ThrottleControl", new Vector3(60, 300, 0));
         string[] speeds = { "Back", "Stop", "Slow", "Half", "Full" };
-        for (int i = 1; i <= 5; i++)
+        for (int i = 1; i <= speeds.Length; i++)
             HudButton(throttle, "ThrottleButton" + i, speeds[i - 1], g, "Throttle" + i + "Pressed", new Vector3(0, -60 + 60 * i, 0))
                 .AddComponent<tk2dUIMultiStateToggleButton>();
         Text(hud, "SubSpeed", "0 kt", new Vector3(60, 260, 0));

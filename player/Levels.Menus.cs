@@ -180,7 +180,7 @@ public static class MenuLevels
         Text(Child(top, "TitleBar", Vector3.zero), "Title", "", Vector3.zero);
         GameObject difficulty = Child(top, "DifficultyButtons", new Vector3(0, -50, 0));
         string[] names = { "Easy", "Medium", "Hard", "Sim" };
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < names.Length; i++)
             Button(difficulty, i.ToString(), names[i], go, names[i] + "ButtonPressed", new Vector3(-300 + 200 * i, 0, 0))
                 .AddComponent<tk2dSlicedSprite>();   // tinted by SetDifficultyButtons
         GameObject buttons = Child(card, "Buttons", new Vector3(0, -320, -1));
@@ -226,7 +226,7 @@ public static class MenuLevels
         GameObject levels = Child(difficulty, "Buttons", new Vector3(-150, 0, -1));
         GameObject times = Child(difficulty, "BestTimes", new Vector3(150, 0, -1));
         string[] names = { "Easy", "Medium", "Hard", "Sim" };
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < names.Length; i++)
         {
             Button(levels, i.ToString(), names[i], menu, "PlayChallenge" + names[i] + "Clicked", new Vector3(0, 150 - 100 * i, 0));
             Text(times, i.ToString(), "", new Vector3(0, 150 - 100 * i, 0));

@@ -69,7 +69,7 @@ public class HelperTests : IDisposable
     {
         DemoScript demo = new GameObject("Demo").AddComponent<DemoScript>();
         demo.guiSkin = new GUISkin();
-        EngineHost.Frame(1f / 30f);
+        EngineHost.Frame(Program.FrameTime);
         Assert.Contains("Click Here", GUI.Shown);
     }
 }

@@ -101,7 +101,7 @@ public class PatrolTests : IDisposable
         Play.Run("Wrapper");
         int[,] expected = { { 7, 25, 10 }, { 5, 20, 7 }, { 4, 15, 5 }, { 4, 15, 5 } };
         string[] dates = { "September 1940", "July 1942", "November 1944", "March 1945" };
-        for (int d = 0; d < 4; d++)
+        for (int d = 0; d < dates.Length; d++)
         {
             GameSettings.Difficulty = (GameSettings.e_Difficulty)d;
             Patrol.Instance.Init();
@@ -141,7 +141,7 @@ public class PatrolTests : IDisposable
         Assert.Contains("Resupply complete!", o);
         Assert.Contains("torpedoes: 25        shells: 185        decoys: 10", o);
         Assert.Empty(p.m_subDestroyedLocations);
-        Assert.InRange(p.m_fuel, fuel + 0.25f * 113 - 1, fuel + 0.25f * 113);
+        Assert.InRange(p.m_fuel, fuel + Patrol.m_refuelAmount * Patrol.m_maxFuelCapacity - 1, fuel + Patrol.m_refuelAmount * Patrol.m_maxFuelCapacity);
         Assert.DoesNotContain(idx, p.m_resupplyPoints);
         Assert.Equal(1, GameStats.Instance.resupplies);
         Assert.True(Patrol.SavedPatrolExists());
