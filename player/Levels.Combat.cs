@@ -18,13 +18,13 @@ public static class CombatLevels
             // Played on its own (as a scene from the editor), the level gets what the menus set before loading it.
             if (level == "RandomMission" && GameSettings.PatrolMode() && Patrol.Instance.m_subDestroyedLocations == null)
             {
-                // the patrol map's encounter: a new patrol and a rolled convoy (GUIPatrol.cs:553,607)
+                // the patrol map's encounter: a new patrol and a rolled convoy (GUIPatrol.ConvoySpotted and ZoomToEngagement)
                 Patrol.Instance.Init();
                 Patrol.m_convoyShipCounts = Convoy.GetShipCounts();
             }
             else if (level != "RandomMission" && !GameSettings.ChallengeMode())
             {
-                // the challenge menu's launch (ChallengeMenu.cs:113-117), with the sub's default stocks
+                // the challenge menu's launch (ChallengeMenu.LaunchChallengeMission), with the sub's default stocks
                 Challenge challenge = Go("Challenge", null, typeof(Challenge)).GetComponent<Challenge>();
                 challenge.index = level[level.Length - 1] - '0';
                 challenge.name = level;
