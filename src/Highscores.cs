@@ -416,7 +416,7 @@ public class Highscores : MonoBehaviour
 		{
 			// Scroll position is a fraction of the full list. For example, rank 101 of 1000 gives
 			// 100/1000 = 0.1.
-			float scrollPercent = (float)(rank-1) / (float)m_maxHighScores;
+			float scrollPercent = (float)(rank-1) / m_maxHighScores;
 			HighlightRow(m_dataRowObjs[rank-1]);
 			m_scrollArea.Value = scrollPercent;
 		}else{

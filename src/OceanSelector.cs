@@ -21,10 +21,10 @@ public class OceanSelector : MonoBehaviour {
 		{
 			if (instance == null)
 			{
-				GameObject gamePickup = GameObject.Find("OceanSurface");
-				if (gamePickup)
+				GameObject oceanSurface = GameObject.Find("OceanSurface");
+				if (oceanSurface)
 				{
-					instance = gamePickup.GetComponent<OceanSelector>();
+					instance = oceanSurface.GetComponent<OceanSelector>();
 				}
 			}
 			return instance;
